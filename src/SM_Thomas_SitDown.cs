@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace ColoredCrossroads
+{
+    public class SM_Thomas_SitDown : StateMachineBehaviour
+    {
+        // OnStateEnter is called when a transition starts and the state machine starts to evaluate this state
+        override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+    }
+}
