@@ -60,7 +60,7 @@ namespace ColoredCrossroads
         {
             if (Enabled)
             {
-                var messageCommand = Type.ToString();
+                var messageCommand = Type.ToString().ToUpperInvariant();
                 MessagesManager.instance.SendMessageCommand("arrow-click", messageCommand);
             }
         }

@@ -24,6 +24,13 @@ namespace Common {
     const int LOOP_BASE_PRIORITY = 2;
     GameObject loopingSoundObject; //To allow looping sounds to co-exist with the non-looping, the looping sounds must be on a subsidary object
 
+    /// <summary>
+    /// The value is the looping priority that playLoopingSound gives the sound.
+    /// </summary>
+    public enum SoundType {
+      EFFECTS = LOOP_BASE_PRIORITY
+    }
+
 
     void Awake() {
 
@@ -100,6 +107,10 @@ namespace Common {
       usedLoopingSources.Add(soundID, unusedSource);
 
       startLoopingSource(unusedSource, clip, priority, volume);
+    }
+
+    public void playLoopingSound(AudioClip clip, string soundID, SoundType soundType, float volume = 1.0f) {
+      playLoopingSound(clip, soundID, (int)soundType, volume);
     }
 
     public void playBackgroundMusic(AudioClip clip, float volume = 1.0f) {

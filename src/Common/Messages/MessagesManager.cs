@@ -27,7 +27,7 @@ namespace Common.Messages {
     /// Receivers are called in the order they registered, and a name nobody registered for is
     /// dropped without error.
     /// </summary>
-    public void SendMessageCommand(string messageName, string messageCommand, MonoHandler monoHandler = null /* optional handler supplied to the reciever so it can get at it */) {
+    public void SendMessageCommand(string messageName, string messageCommand = null, MonoHandler monoHandler = null /* optional handler supplied to the reciever so it can get at it */) {
       List<IMessageReciever> list = _messageRecieverListDict.GetOrNull(messageName);
       if (list != null) {
         foreach (IMessageReciever mb in list) {
