@@ -19,7 +19,7 @@ namespace Example
             Engine.Step(Frame);
             Console.WriteLine("Commands: look | click X Y | drag X1 Y1 X2 Y2 | key K | wait S | quit");
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while (Prompt() && (line = Console.ReadLine()) != null)
             {
                 var p = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (p.Length == 0) continue;
@@ -35,6 +35,12 @@ namespace Example
                     default: Console.WriteLine("unknown command: " + p[0]); break;
                 }
             }
+        }
+
+        static bool Prompt()
+        {
+            if (!Console.IsInputRedirected) Console.Write("> ");
+            return true;
         }
 
         public static void Click(float x, float y)

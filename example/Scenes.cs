@@ -1,4 +1,5 @@
 using ColoredCrossroads;
+using Common;
 using UnityEngine;
 
 namespace Example
@@ -18,24 +19,34 @@ namespace Example
             var field = new GameObject("Field");
             field.AddComponent<SpriteRenderer>();
 
-            var caravan = Child(field, "Caravan", "Textures/Caravan/caravan", "Controllers/Caravan", 0f, 0f);
+            var caravan = Child(field, "Caravan", "Textures/Caravan/caravan", 6, "Controllers/Caravan", -30f, 0f);
+            caravan.transform.position = new Vector3(-30f, 0f, -20f);
+            Child(caravan, "Poster", "Textures/Caravan/poster", 7, "Controllers/Poster", -1.2f, -0.3f).AddComponent<PosterSpriteHandler>();
+            Child(caravan, "Parrot", "Textures/Caravan/parrot", 7, "Controllers/Parrot", 1.5f, 0.6f).AddComponent<ParrotSpriteHandler>();
+            Child(caravan, "Chimney", "Textures/Caravan/chimney", 7, "Controllers/Chimney", 1.6f, 1.9f).AddComponent<ChimneySpriteHandlerClick>();
             caravan.AddComponent<CaravanSpriteHandler>();
-            Child(caravan, "Poster", "Textures/Caravan/poster", "Controllers/Poster", -1.5f, 0.5f).AddComponent<PosterSpriteHandler>();
-            Child(caravan, "Parrot", "Textures/Caravan/parrot", "Controllers/Parrot", 1.5f, 0.8f).AddComponent<ParrotSpriteHandler>();
-            Child(caravan, "Chimney", "Textures/Caravan/chimney", "Controllers/Chimney", 0.5f, 2.2f).AddComponent<ChimneySpriteHandlerClick>();
 
-            var overlay = Child(field, "Rect-half-opaque", "Textures/ColoredCrossroads/TransparentRect/Rect-half-opaque", "Controllers/RectHalfOpaque", 0f, 0f);
-            overlay.GetComponent<SpriteRenderer>().sortingLayerName = "Drag";
+            var overlay = new GameObject("Rect-half-opaque");
+            overlay.transform.SetParent(field.transform, false);
+            var renderer = overlay.AddComponent<SpriteRenderer>();
+            renderer.sprite = Resources.Load<Sprite>("Textures/Caravan/rect-half-opaque");
+            renderer.sortingLayerName = "Drag";
+            renderer.sortingOrder = 5;
+            overlay.AddComponent<Animator>().controller = "Controllers/RectHalfOpaque";
+            overlay.AddComponent<MonoSpriteHandler>();
 
             field.AddComponent<CCFieldHandler>();
         }
 
-        static GameObject Child(GameObject parent, string name, string sprite, string controller, float x, float y)
+        static GameObject Child(GameObject parent, string name, string sprite, int order, string controller, float x, float y)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
             go.transform.localPosition = new Vector3(x, y, 0f);
-            go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(sprite);
+            var renderer = go.AddComponent<SpriteRenderer>();
+            renderer.sprite = Resources.Load<Sprite>(sprite);
+            renderer.sortingLayerName = "Drag";
+            renderer.sortingOrder = order;
             go.AddComponent<BoxCollider2D>();
             go.AddComponent<Animator>().controller = controller;
             return go;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (not the real engine): an Animator driven by a controller file (JSON, see the
 // README): states with a length, transitions on triggers, bools, floats or the end of a state, the state's
-// StateMachineBehaviours and timed events. No picture is animated.
+// StateMachineBehaviours and timed events, and a local position a state puts its object at. No picture is animated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,6 +86,11 @@ namespace UnityEngine
             }
             _state = state;
             _time = 0f;
+            if (state.Position.HasValue)
+            {
+                var p = state.Position.Value;
+                transform.localPosition = new Vector3(p.x, p.y, float.IsNaN(p.z) ? transform.localPosition.z : p.z);
+            }
             foreach (var b in _behaviours[state.Name])
             {
                 if (_state != state) return;
@@ -146,6 +151,7 @@ namespace UnityEngine
             public string Name;
             public float Length;
             public bool Loop;
+            public Vector3? Position;
             public List<string> Behaviours = new List<string>();
             public List<EventDef> Events = new List<EventDef>();
         }
@@ -185,6 +191,11 @@ namespace UnityEngine
                         Length = s.TryGetProperty("length", out var l) ? l.GetSingle() : 1f,
                         Loop = s.TryGetProperty("loop", out var lp) && lp.GetBoolean(),
                     };
+                    if (s.TryGetProperty("position", out var pos))
+                    {
+                        float Get(string k, float missing) => pos.TryGetProperty(k, out var e) ? e.GetSingle() : missing;
+                        state.Position = new Vector3(Get("x", 0f), Get("y", 0f), Get("z", float.NaN));
+                    }
                     if (s.TryGetProperty("behaviours", out var bs)) state.Behaviours.AddRange(bs.EnumerateArray().Select(b => b.GetString()));
                     if (s.TryGetProperty("events", out var es))
                     {

@@ -104,7 +104,10 @@ namespace UnityEngine
             Engine.BuildingAsset = true;
             try
             {
-                return BuildNode(root, null, defaultName);
+                var links = new List<Action>();
+                var go = BuildNode(root, null, defaultName, links);
+                foreach (var link in links) link();
+                return go;
             }
             finally
             {
@@ -112,7 +115,7 @@ namespace UnityEngine
             }
         }
 
-        static GameObject BuildNode(JsonElement node, Transform parent, string defaultName)
+        static GameObject BuildNode(JsonElement node, Transform parent, string defaultName, List<Action> links)
         {
             var go = new GameObject(node.TryGetProperty("name", out var n) ? n.GetString() : defaultName);
             if (node.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
@@ -130,13 +133,13 @@ namespace UnityEngine
                     used.Add(c);
                     foreach (var prop in entry.EnumerateObject())
                     {
-                        if (prop.Name != "type") SetMember(c, prop.Name, prop.Value);
+                        if (prop.Name != "type") SetMember(c, prop.Name, prop.Value, links);
                     }
                 }
             }
             if (node.TryGetProperty("children", out var children))
             {
-                foreach (var child in children.EnumerateArray()) BuildNode(child, go.transform, "child");
+                foreach (var child in children.EnumerateArray()) BuildNode(child, go.transform, "child", links);
             }
             return go;
         }
@@ -144,12 +147,21 @@ namespace UnityEngine
         internal static Type FindType(string name) =>
             AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
 
-        static void SetMember(object target, string name, JsonElement value)
+        /// <summary>A string for a field of a component type names a child (path) of the holding object, linked once
+        /// the whole prefab is built.</summary>
+        static void SetMember(Component target, string name, JsonElement value, List<Action> links)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
             {
                 var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 var f = t.GetField(name, flags);
+                if (f != null && typeof(Component).IsAssignableFrom(f.FieldType) && value.ValueKind == JsonValueKind.String)
+                {
+                    var childPath = value.GetString();
+                    links.Add(() => f.SetValue(target, (target.transform.Find(childPath)
+                        ?? throw new InvalidOperationException("No child " + childPath + " for " + name)).GetComponent(f.FieldType)));
+                    return;
+                }
                 if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
                 var p = t.GetProperty(name, flags);
                 if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return; }
