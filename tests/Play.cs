@@ -1,0 +1,62 @@
+using System.Linq;
+using System.Reflection;
+using ColoredCrossroads;
+using Common;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Tests
+{
+    /// <summary>Starts scenes as the example host builds them and plays them with mouse input.</summary>
+    static class Play
+    {
+        /// <summary>A fresh engine, the seed fixed, and scene "Main" loaded; world, level and rule are stored first
+        /// when given (as the caravan or the menu would have stored them).</summary>
+        public static CCFieldHandler StartMain(int seed = 1, PlayRules? rule = null, int level = 3)
+        {
+            Engine.Reset();
+            Random.InitState(seed);
+            Scenes.Register();
+            if (rule != null)
+            {
+                new GameObject("Global Data").AddComponent<GlobalData>();
+                GlobalData.instance.SetItem("world", WorldType.Zoo);
+                GlobalData.instance.SetItem("map-level", level);
+                GlobalData.instance.SetItem("map-rule", rule.Value);
+            }
+            SceneManager.LoadScene("Main");
+            Engine.Step(Program.Frame);
+            Wait(2.5f);
+            return Object.FindObjectOfType<CCFieldHandler>();
+        }
+
+        public static void Wait(float seconds) => Engine.Advance(seconds, Program.Frame);
+
+        public static void Click(Vector2 at) => Program.Click(at.x, at.y);
+
+        public static void Drag(Vector2 from, Vector2 to) => Program.Drag(from.x, from.y, to.x, to.y);
+
+        /// <summary>A private field of the game's object (the tests read the game's own state).</summary>
+        public static T Get<T>(object target, string field) =>
+            (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+
+        public static ThomasHandler Thomas => Object.FindObjectOfType<ThomasHandler>();
+
+        public static string ThomasState => new[] { "On Idle", "Walking", "Talking", "Cry", "Sit Down", "Joyance" }
+            .FirstOrDefault(s => Thomas.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(s));
+
+        /// <summary>Runs frames until the condition holds (at most the given seconds); true when it did.</summary>
+        public static bool Until(System.Func<bool> condition, float seconds)
+        {
+            for (float t = 0; t < seconds; t += Program.Frame)
+            {
+                if (condition()) return true;
+                Engine.Step(Program.Frame);
+            }
+            return condition();
+        }
+
+        public static bool NoExceptions => !Debug.Lines.Any(l => l.StartsWith("Exception"));
+    }
+}
