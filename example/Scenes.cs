@@ -1,5 +1,7 @@
 using ColoredCrossroads;
+using ColoredCrossroads.Menu;
 using Common;
+using Common.UserInput;
 using UnityEngine;
 
 namespace Example
@@ -11,6 +13,7 @@ namespace Example
         public static void Register()
         {
             Engine.RegisterScene("Main", BuildMain);
+            Engine.RegisterScene("Menu", BuildMenu);
         }
 
         /// <summary>The field; under it the caravan (poster, parrot and chimney) and the half-opaque overlay beside it.</summary>
@@ -36,6 +39,27 @@ namespace Example
             overlay.AddComponent<MonoSpriteHandler>();
 
             field.AddComponent<CCFieldHandler>();
+        }
+
+        /// <summary>The menu; under it the caravan, the music and sounds buttons, the world button for Zoo and the exit.</summary>
+        static void BuildMenu()
+        {
+            var menu = new GameObject("Menu");
+            Child(menu, "Caravan", "Textures/Caravan/caravan", 6, "Controllers/MenuCaravan", -3f, -2f).AddComponent<CaravanHandler>();
+
+            var music = Child(menu, "Music", "Textures/Menu/music", 8, null, -8.5f, 4.6f).AddComponent<EventButtonMusicHandler>();
+            music._defaultSprite = Resources.Load<Sprite>("Textures/Menu/music");
+            music._muteSprite = Resources.Load<Sprite>("Textures/Menu/music-mute");
+            var sounds = Child(menu, "Sounds", "Textures/Menu/sounds", 8, null, -7.3f, 4.6f).AddComponent<EventButtonSoundsHandler>();
+            sounds._defaultSprite = Resources.Load<Sprite>("Textures/Menu/sounds");
+            sounds._muteSprite = Resources.Load<Sprite>("Textures/Menu/sounds-mute");
+
+            var zoo = Child(menu, "Zoo", "Textures/Menu/world-Zoo", 8, null, 4f, 1.5f).AddComponent<UserInputTriggerMessage>();
+            zoo._messageName = "button-world-clicked";
+            zoo._messageCommand = "Zoo";
+            Child(menu, "Exit", "Textures/Menu/exit", 8, null, 8.5f, 4.6f).AddComponent<UserInputTriggerMessage>()._messageName = "button-exit-clicked";
+
+            menu.AddComponent<MenuHandler>();
         }
 
         static GameObject Child(GameObject parent, string name, string sprite, int order, string controller, float x, float y)
