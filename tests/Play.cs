@@ -31,6 +31,16 @@ namespace Tests
             return Object.FindObjectOfType<CCFieldHandler>();
         }
 
+        /// <summary>A fresh engine, the seed fixed, and scene "Menu" loaded.</summary>
+        public static void StartMenu(int seed = 1)
+        {
+            Engine.Reset();
+            Random.InitState(seed);
+            Scenes.Register();
+            SceneManager.LoadScene("Menu");
+            Engine.Step(Program.Frame);
+        }
+
         public static void Wait(float seconds) => Engine.Advance(seconds, Program.Frame);
 
         public static void Click(Vector2 at) => Program.Click(at.x, at.y);
