@@ -226,10 +226,10 @@ namespace ColoredCrossroads
 
         public void Eject()
         {
+            LoadPanel();
             // Z of -1 brings the panel forward while it is shown. _MoveDown restores Z to 0.
             this.transform.position = new Vector3(this.transform.position.x, this.transform.position.y, -1f);
             SoundManager.instance.playSingleSound(ejectAudio, 1f);
-            LoadPanel();
             // Rises 0.2 every 0.05 s after 0.1 s, which takes about nine steps from -6.86 to -5.15
             // before snapping.
             this.InvokeRepeating("_MoveUp", 0.1f, 0.05f);
