@@ -72,6 +72,7 @@ namespace ColoredCrossroads
         /// </summary>
         public void OnMouseUpAsButton()
         {
+            if (!Interactable) return;
             if (_state == SpeedStickState.ON)
                 SetOff();
             else
