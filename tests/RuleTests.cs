@@ -1,0 +1,158 @@
+using System.Linq;
+using ColoredCrossroads;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>One round of each of the rules A to E (world Zoo, level 3), played from the start of scene "Main".
+    /// With seed 1 every rule starts Thomas at the giraffe (d2) beside the blue balloon (c2); the elephant (d1) is
+    /// two balloons away, behind the red one (c1).</summary>
+    public class RuleTests
+    {
+        static CCFieldHandler _field;
+        static RoutePanel Route => Play.Get<RoutePanel>(_field, "_routePanel");
+        static Vector2 Node(string name) => Play.Get<CCRepreEngine>(_field, "_repreEngine").getNodeByName(name).XY;
+        static bool Heard(string clip) => AudioSource.Started.Any(s => s.StartsWith(clip + " "));
+
+        static void Command(string name) =>
+            Play.Click(Object.FindObjectsOfType<CommandPanelButton>().First(b => b._commandName == name).transform.position);
+
+        static void ClickThomas() => Play.Click((Vector2)Play.Thomas.transform.position + new Vector2(0f, -0.5f));
+
+        /// <summary>Runs until Thomas stands idle on the node (a leg under A and B).</summary>
+        static void WalkTo(string node) =>
+            Assert.True(Play.Until(() => Play.ThomasState == "On Idle" && (Vector2)Play.Thomas.transform.position == Node(node), 30f));
+
+        static GameRulesEngine Start(PlayRules rule)
+        {
+            _field = Play.StartMain(1, rule);
+            AudioSource.Started.Clear();
+            return Play.Get<GameRulesEngine>(_field, "_gameRuleEngine");
+        }
+
+        /// <summary>Finishes the round on the elephant and waits until the next round has laid out its route.</summary>
+        static void FinishesOnTheElephant(GameRulesEngine rules)
+        {
+            Assert.True(Play.Until(() => Play.ThomasState == "Joyance", 60f));
+            Assert.Equal(Node("d1"), (Vector2)Play.Thomas.transform.position);
+            Play.Wait(8f);
+            Assert.Equal("d1", rules.StartNodeName);
+            Assert.Equal("elephant", Route[0].SymbolName);
+            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+        }
+
+        [Fact]
+        public void RuleA_BorderingSymbolsWalkAndFinish_OthersAreRefused_SpeedStickAndRoutePanelWalkBack()
+        {
+            var rules = Start(PlayRules.A);
+            Command("monkey");
+            Assert.True(Heard("click-bad"));
+            Assert.Equal(1, Route.Count);
+
+            var stick = Object.FindObjectOfType<ThomasSpeedStick>();
+            var stickAt = (Vector2)stick.transform.position + new Vector2(0f, 0.3f);
+            Command("balon-blue");
+            Assert.True(Play.Until(() => Play.ThomasState == "Walking", 1f));
+            Play.Click(stickAt);
+            Assert.EndsWith("SpeedStick/02", stick.GetSpriteRenderer().sprite.path);
+            Assert.True(Heard("walk-fast"));
+            WalkTo("c2");
+            Assert.Equal("Fly Up", _field.GetBalloonByNodeName("c2").GetComponent<Animator>().CurrentStateName);
+
+            Play.Click(Route[-1].transform.position);
+            Assert.True(Play.Until(() => Play.ThomasState == "Walking", 1f));
+            Play.Click(stickAt);
+            Assert.Equal(SpeedStickState.OFF, stick.State);
+            WalkTo("d2");
+            Assert.Equal(1, Route.Count);
+
+            Command("balon-blue");
+            WalkTo("c2");
+            Command("balon-red");
+            WalkTo("c1");
+            Command("elephant");
+            FinishesOnTheElephant(rules);
+            Assert.Equal(1, Route.Count);
+        }
+
+        [Fact]
+        public void RuleB_OnlyTheTargetShownInTheBubbleAndAtThePanelsEndFinishesTheRound()
+        {
+            var rules = (GameRuleEngineB)Start(PlayRules.B);
+            Assert.Equal("d1", rules.DestinationNodeName);
+            Assert.Equal("elephant", Route.DestinationCommandName);
+            var symbol = Play.Thomas.transform.Find("Bubble/symbol");
+            Assert.EndsWith("Destination/elephant/primary", symbol.GetComponent<SpriteRenderer>().sprite.path);
+            Assert.True(Play.Thomas.transform.Find("Bubble/bubble").GetComponent<SpriteRenderer>().bounds.Contains(symbol.position));
+
+            Command("balon-blue");
+            WalkTo("c2");
+            Command("balon-red");
+            WalkTo("c1");
+            Command("penguin");
+            WalkTo("d5");
+            Assert.True(Heard("on-incorrect-finish-01"));
+            Assert.Equal("d2", rules.StartNodeName);
+
+            Command("balon-red");
+            WalkTo("c1");
+            Command("elephant");
+            FinishesOnTheElephant(rules);
+        }
+
+        [Fact]
+        public void RuleC_ADestinationFillsTheQuestionMarkABalloonIsRefused_AClickOnThomasExecutesThePlan()
+        {
+            var rules = Start(PlayRules.C);
+            Assert.Equal("questionmark", Route[-1].SymbolName);
+            Command("balon-green");
+            Assert.True(Heard("click-bad"));
+            Assert.Equal("questionmark", Route[-1].SymbolName);
+
+            Command("elephant");
+            Assert.Equal("elephant", Route[-1].SymbolName);
+            ClickThomas();
+            FinishesOnTheElephant(rules);
+        }
+
+        [Fact]
+        public void RuleD_ABalloonFillsTheHiddenStepANonBalloonIsRefused()
+        {
+            var rules = Start(PlayRules.D);
+            Assert.Equal("questionmark", Route[1].SymbolName);
+            Command("lion");
+            Assert.True(Heard("click-bad"));
+            Assert.Equal("questionmark", Route[1].SymbolName);
+
+            Command("balon-blue");
+            Assert.Equal("balon-blue", Route[1].SymbolName);
+            ClickThomas();
+            FinishesOnTheElephant(rules);
+        }
+
+        [Fact]
+        public void RuleE_BalloonsAndTheTargetMakeTheRoute_ARoutePanelClickRemovesTheLast_AFullPanelIsRefused()
+        {
+            var rules = Start(PlayRules.E);
+            Command("balon-blue");
+            Command("balon-green");
+            Play.Click(Route[-1].transform.position);
+            Assert.Equal("balon-blue", Route[-1].SymbolName);
+            Command("balon-red");
+            Command("elephant");
+            ClickThomas();
+            FinishesOnTheElephant(rules);
+
+            foreach (var balloon in new[] { "balon-red", "balon-blue", "balon-green" }.SelectMany(b => Enumerable.Repeat(b, 3)))
+                Command(balloon);
+            Assert.True(Route.IsFull);
+            AudioSource.Started.Clear();
+            Command("balon-yellow");
+            Assert.True(Heard("panel-is-full-01"));
+            Assert.Equal(10, Route.Count);
+            Play.Wait(1f);
+            Assert.True(Object.FindObjectOfType<HandIconClick>().GetComponent<SpriteRenderer>().enabled);
+        }
+    }
+}
