@@ -158,9 +158,9 @@ namespace ColoredCrossroads
 
         public float PullIntoDelay
         {
-            // 20 steps, at most one a frame: 0.5 s at 40 fps or more, 0.67 s at 30 fps; callers
-            // wait this long for the pull-in to finish.
-            get { return 0.7f; }
+            // Roughly 20 steps times 0.025 s plus a margin; callers wait this long for the pull-in
+            // to finish.
+            get { return 0.485f; }
         }
 
         /// <summary>
