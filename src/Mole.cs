@@ -84,6 +84,8 @@ namespace ColoredCrossroads
             // The mole faces the other way when home is on the right half of the world.
             HorizontalFlip = transform.position.x > 0;
             SortingLayer = "Coulisse";
+            _animator.SetBool("beHang", false);
+            _animator.SetBool("toArise", false);
         }
 
         public void AriseToHome()
