@@ -9,7 +9,7 @@ namespace Tests
     public class RuleFRoundTests
     {
         /// <summary>Drags the panel's coulisse of that name onto the node.</summary>
-        static void PlaceOn(CCRepreEngine repre, string nodeName, string coulisseName)
+        internal static void PlaceOn(CCRepreEngine repre, string nodeName, string coulisseName)
         {
             var coulisse = Object.FindObjectsOfType<DummyDestinationCoulisse>().First(c => c.PrefixName == coulisseName && c.IsOnPanel);
             Play.Drag(coulisse.transform.position, repre.getNodeByName(nodeName).XY + new Vector2(0f, 0.7f));
