@@ -572,7 +572,7 @@ namespace ColoredCrossroads {
 				_actualNodeName = nodeTmp.name;
 				var nut = _GetDirection(Vector2.up, nextNodeTmp.XY - nodeTmp.XY);
 
-				if(nut < 55 | nut > 315)
+				if(nut < 55 | nut >= 315)
 					returnSettings["Direction"] = (backwards == false) ? Directions.Forward : Directions.Backward;
 				else if(nut < 125)
 					returnSettings["Direction"] = (backwards == false) ? Directions.Right : Directions.Left;
