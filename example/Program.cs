@@ -10,7 +10,7 @@ namespace Example
     /// and key input and prints what the screen would show.</summary>
     public static class Program
     {
-        public const float Frame = 1f / 30f;
+        public const float Frame = 1f / 60f;
 
         public static void Main(string[] args)
         {

@@ -33,7 +33,7 @@ namespace UnityEngine
         public static IEnumerable<GameObject> AllObjects => Objects.Where(o => o.IsAlive).ToArray();
 
         /// <summary>Runs the given number of seconds in frames of the given length.</summary>
-        public static void Advance(float seconds, float frame = 1f / 30f)
+        public static void Advance(float seconds, float frame = 1f / 60f)
         {
             for (float t = 0; t < seconds - 1e-4f; t += frame) Step(frame);
         }
