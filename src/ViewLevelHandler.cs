@@ -43,7 +43,7 @@ namespace ColoredCrossroads
             _backgroundUp.SortingLayer = "Drag";
             _backgroundUp.SortingOrder = 0;
             _backgroundUp.SetName("BackgroundTEMPHandler");
-            _backgroundDown.SetParent(transform);
+            _backgroundUp.SetParent(transform);
 
             var dUpd = _backgroundDown.transform.position;
             // Pushes the lower background further back so the fading one stays in front despite
