@@ -1,0 +1,122 @@
+using System.Linq;
+using ColoredCrossroads;
+using Common;
+using Common.UserInput;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The caravan opened by its tab in scene "Main": rule on the poster, level on the parrot, hiding on the
+    /// overlay, the menu by the chimney's smoke.</summary>
+    public class CaravanTests
+    {
+        static CaravanSpriteHandler Caravan => Object.FindObjectOfType<CaravanSpriteHandler>();
+
+        static string State(Component c) => c.GetComponent<Animator>().CurrentStateName;
+
+        static bool Frozen => UserInputManager.instance.FreezeEvents;
+
+        /// <summary>Clicks the caravan tab and waits until the caravan stands shown and takes clicks.</summary>
+        static void Open()
+        {
+            Play.Click(Object.FindObjectOfType<TabCaravanHandler>().transform.position);
+            Assert.True(Play.Until(() => State(Caravan) == "Stay On Right" && !Frozen, 3f));
+        }
+
+        static void ClickOn<T>() where T : Component => Play.Click(Object.FindObjectOfType<T>().transform.position);
+
+        /// <summary>A click on the overlay beside the caravan.</summary>
+        static void Hide() => Play.Click(new Vector2(6f, -3f));
+
+        [Fact]
+        public void APosterClickStepsTheRuleAndHidingReloadsMainUnderIt()
+        {
+            var field = Play.StartMain();
+            Open();
+            ClickOn<PosterSpriteHandler>();
+            ClickOn<PosterSpriteHandler>();
+            Assert.True(Play.Until(() => State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C", 1f));
+            Assert.Equal(PlayRules.C, GlobalData.instance.GetItem<PlayRules>("map-rule"));
+
+            Hide();
+            Assert.True(Play.Until(() => !field, 4f));
+            var reloaded = Object.FindObjectOfType<CCFieldHandler>();
+            Assert.Equal(PlayRules.C, reloaded.ActualPlayRule);
+            Assert.IsType<GameRuleEngineC>(Play.Get<GameRulesEngine>(reloaded, "_gameRuleEngine"));
+            Assert.True(Play.Until(() => State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C" && !Frozen, 4f));
+            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+        }
+
+        [Fact]
+        public void ParrotClicksStepTheLevelPastFiveToOneAndHidingReloadsThatBoard()
+        {
+            var field = Play.StartMain();
+            Open();
+            foreach (var level in new[] { 4, 5, 1 })
+            {
+                ClickOn<ParrotSpriteHandler>();
+                Assert.Equal(level, GlobalData.instance.GetItem<int>("map-level"));
+                Assert.Equal("Textures/ColoredCrossroads/MapIndexes/level-" + level, GameObject.Find("IndexHandler").GetComponent<SpriteRenderer>().sprite.path);
+                Assert.True(Play.Until(() => State(Caravan) == "Stay On Right", 2f));
+            }
+
+            Hide();
+            Assert.True(Play.Until(() => !field, 4f));
+            Play.Wait(0.5f);
+            var reloaded = Object.FindObjectOfType<CCFieldHandler>();
+            Assert.Equal("Textures/ColoredCrossroads/Zoo/Level/1/field", reloaded.GetComponent<SpriteRenderer>().sprite.path);
+            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+        }
+
+        [Fact]
+        public void HidingWithoutAChangeResumesThePausedRoundAndTheNextOpeningHasOneOverlay()
+        {
+            var field = Play.StartMain();
+            Play.Click(Object.FindObjectOfType<TabCaravanHandler>().transform.position);
+            Assert.True(Frozen);
+            Assert.False(Play.Thomas.GetComponent<SpriteRenderer>().enabled);
+            Assert.True(Play.Get<bool>(field, "_pausedGame"));
+            Assert.Equal("Show", State(Caravan));
+            Assert.Equal(Vector2.zero, (Vector2)Caravan.transform.localPosition);
+            Assert.NotNull(Object.FindObjectOfType<ViewLevelHandler>());
+            Assert.True(Play.Until(() => !Frozen, 3f));
+
+            Hide();
+            Assert.True(Frozen);
+            Play.Wait(4f);
+            Assert.False(Frozen);
+            Assert.Equal("Stay On Left", State(Caravan));
+            Assert.True(Play.Thomas.GetComponent<SpriteRenderer>().enabled);
+            Assert.False(Play.Get<bool>(field, "_pausedGame"));
+            Assert.Empty(Object.FindObjectsOfType<TransparentRectSpriteHandler>());
+            Assert.DoesNotContain(Engine.AllObjects, o => o.name.StartsWith("Background") || o.name == "IndexHandler");
+            Assert.Same(field, Object.FindObjectOfType<CCFieldHandler>());
+
+            Open();
+            Assert.Single(Object.FindObjectsOfType<TransparentRectSpriteHandler>());
+            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+        }
+
+        [Fact]
+        public void TheChimneyMakesOneSmokeAndAClickOnItRunsTheCaravanBackToTheMenu()
+        {
+            Play.StartMain();
+            Engine.RegisterScene("Menu", () => new GameObject("Menu"));
+            Open();
+            var chimney = Object.FindObjectOfType<ChimneySpriteHandlerClick>().transform.position;
+            Play.Click(chimney + new Vector3(0f, -0.2f));
+            Play.Click(chimney + new Vector3(0f, -0.2f));
+            Assert.Single(Object.FindObjectsOfType<SmokeSpriteHandlerClick>());
+            Assert.Contains("smoke on Sound manager", AudioSource.Started);
+
+            ClickOn<SmokeSpriteHandlerClick>();
+            Assert.Equal("Run Back To Menu", State(Caravan));
+            Assert.Empty(Object.FindObjectsOfType<SmokeSpriteHandlerClick>());
+            Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "Menu", 3f));
+            Assert.NotNull(GameObject.Find("Menu"));
+            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+        }
+    }
+}
