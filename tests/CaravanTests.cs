@@ -103,7 +103,6 @@ namespace Tests
         public void TheChimneyMakesOneSmokeAndAClickOnItRunsTheCaravanBackToTheMenu()
         {
             Play.StartMain();
-            Engine.RegisterScene("Menu", () => new GameObject("Menu"));
             Open();
             var chimney = Object.FindObjectOfType<ChimneySpriteHandlerClick>().transform.position;
             Play.Click(chimney + new Vector3(0f, -0.2f));
@@ -115,7 +114,8 @@ namespace Tests
             Assert.Equal("Run Back To Menu", State(Caravan));
             Assert.Empty(Object.FindObjectsOfType<SmokeSpriteHandlerClick>());
             Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "Menu", 3f));
-            Assert.NotNull(GameObject.Find("Menu"));
+            Assert.NotNull(Object.FindObjectOfType<ColoredCrossroads.Menu.MenuHandler>());
+            Assert.Null(Object.FindObjectOfType<CCFieldHandler>());
             Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
         }
     }
