@@ -8,22 +8,15 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class ScriptableObject : Object
-    {
-    }
-
-    public abstract class StateMachineBehaviour : ScriptableObject
+    public abstract class StateMachineBehaviour : Object
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public struct AnimatorStateInfo
     {
         internal string _name;
-        public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
 
         public bool IsName(string name) => _name != null && (name == _name || name == "Base Layer." + _name);
     }
@@ -46,8 +39,6 @@ namespace UnityEngine
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
         public void SetFloat(string name, float value) => _floats[name] = value;
         public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetInteger(string name, int value) => _floats[name] = value;
-        public int GetInteger(string name) => (int)GetFloat(name);
         public void SetTrigger(string name) => _triggers.Add(name);
         public void ResetTrigger(string name) => _triggers.Remove(name);
 
@@ -62,7 +53,7 @@ namespace UnityEngine
 
         AnimatorStateInfo Info() => _state == null
             ? new AnimatorStateInfo()
-            : new AnimatorStateInfo { _name = _state.Name, length = _state.Length, normalizedTime = _state.Length > 0 ? _time / _state.Length : 1f };
+            : new AnimatorStateInfo { _name = _state.Name };
 
         void EnsureStarted()
         {
@@ -118,8 +109,6 @@ namespace UnityEngine
             var before = _time;
             _time += dt * speed;
             FireEvents(state, before, _time);
-            if (_state != state || !IsAlive) return;
-            foreach (var b in _behaviours[state.Name]) b.OnStateUpdate(this, Info(), 0);
             if (_state != state || !IsAlive) return;
             foreach (var t in _def.Transitions)
             {

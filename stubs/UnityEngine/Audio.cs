@@ -8,7 +8,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; }
 
         internal static AudioClip FromWav(string file)
         {
@@ -25,7 +24,6 @@ namespace UnityEngine
             return new AudioClip
             {
                 name = Path.GetFileNameWithoutExtension(file),
-                frequency = rate,
                 length = rate > 0 ? dataSize / (float)blockAlign / rate : 0f,
             };
         }
@@ -44,12 +42,9 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public float volume { get; set; } = 1f;
-        public bool playOnAwake { get; set; }
         public int priority { get; set; } = 128;
 
         public bool isPlaying => _playing && !_paused && clip != null && (loop || Time.time - _startTime < clip.length);
-
-        public float time => _playing && clip != null ? (loop && clip.length > 0 ? (Time.time - _startTime) % clip.length : Time.time - _startTime) : 0f;
 
         public void Play()
         {

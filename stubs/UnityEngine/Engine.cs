@@ -45,7 +45,6 @@ namespace UnityEngine
             InFrame = true;
             Time.deltaTime = dt;
             Time.time += dt;
-            Time.frameCount++;
             Input.BeginFrame();
             MouseMessages();
 
@@ -91,7 +90,6 @@ namespace UnityEngine
             _pressed = null;
             Time.time = 0f;
             Time.deltaTime = 0f;
-            Time.frameCount = 0;
             Input.Reset();
             Debug.Lines.Clear();
             AudioSource.Started.Clear();
@@ -194,9 +192,6 @@ namespace UnityEngine
 
         internal static void CancelInvokes(MonoBehaviour target, string method) =>
             _invokes.RemoveAll(i => ReferenceEquals(i.Target, target) && (method == null || i.Method == method));
-
-        internal static bool IsInvoking(MonoBehaviour target, string method) =>
-            _invokes.Any(i => ReferenceEquals(i.Target, target) && i.Method == method);
 
         static void RunInvokes()
         {

@@ -13,16 +13,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
     public class GameObject : Object
     {
         internal readonly List<Component> Components = new List<Component>();
@@ -52,8 +42,6 @@ namespace UnityEngine
         }
 
         internal override bool IsAlive => !_destroyed;
-
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -95,16 +83,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var found = t.gameObject.GetComponents<T>();
-                if (found.Length > 0) return found[0];
-            }
-            return default;
-        }
-
         /// <summary>Calls the named method (public or private) on every component that has it.</summary>
         public void SendMessage(string methodName, object value = null)
         {
@@ -127,8 +105,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => Engine.Objects.FirstOrDefault(g => g.IsAlive && g.tag == tag);
     }
 
     public class Component : Object
@@ -152,14 +128,11 @@ namespace UnityEngine
 
         internal override bool IsAlive => !_destroyed && _gameObject != null && _gameObject.IsAlive;
 
-        public bool CompareTag(string t) => _gameObject.tag == t;
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>();
-        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -186,9 +159,5 @@ namespace UnityEngine
         public void CancelInvoke() => Engine.CancelInvokes(this, null);
 
         public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
-
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -41,20 +41,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            var clone = (T)Cloner.Instantiate(original);
-            Cloner.GameObjectOf(clone).transform.SetParent(parent, false);
-            return clone;
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var clone = (T)Cloner.Instantiate(original);
-            Cloner.GameObjectOf(clone).transform.position = position;
-            return clone;
-        }
-
         /// <summary>Marks the object to be destroyed at the end of the frame (or after t seconds).</summary>
         public static void Destroy(Object obj, float t = 0f)
         {

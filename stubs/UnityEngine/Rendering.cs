@@ -14,7 +14,6 @@ namespace UnityEngine
         /// <summary>The resource path the sprite was loaded from.</summary>
         public string path { get; internal set; }
         public Rect rect { get; internal set; }
-        public float pixelsPerUnit => PixelsPerUnit;
 
         /// <summary>Local bounds: pivot in the centre.</summary>
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / PixelsPerUnit, rect.height / PixelsPerUnit, 0f));
@@ -50,7 +49,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         /// <summary>World bounds from the sprite's size and the object's scale.</summary>
         public override Bounds bounds
@@ -152,12 +150,6 @@ namespace UnityEngine
         public static Camera main => _main ?? (_main = new Camera());
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
-    }
-
-    public enum KeyCode
-    {
-        None, Space, Return, Escape, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
     }
 
     /// <summary>Set by the host each frame: the mouse position (world units) and button 0, and the keys pressed.</summary>
@@ -173,7 +165,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && _held && !_wasHeld;
         public static bool GetMouseButtonUp(int button) => button == 0 && !_held && _wasHeld;
         public static bool GetKeyDown(string name) => _keysDown.Contains(name.ToLowerInvariant());
-        public static bool GetKeyDown(KeyCode key) => _keysDown.Contains(key.ToString().ToLowerInvariant());
 
         /// <summary>Host: hold or release mouse button 0 from the next frame on.</summary>
         public static void SetMouseButton(bool held) => _nextHeld = held;

@@ -15,7 +15,6 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
 
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public override string ToString() => text;
     }
 
@@ -24,9 +23,6 @@ namespace UnityEngine
         public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
-
-        /// <summary>Paths asked for and not found (a missing path gives null, as in the engine).</summary>
-        public static readonly HashSet<string> Missing = new HashSet<string>();
 
         static readonly string[] AnyExtensions = { ".prefab", ".png", ".wav", ".json", ".txt", ".controller" };
 
@@ -50,7 +46,6 @@ namespace UnityEngine
                 var file = Path.Combine(Root, path + ext);
                 if (File.Exists(file)) return LoadFile(file, path);
             }
-            Missing.Add(path + " (" + type.Name + ")");
             return null;
         }
 
@@ -58,11 +53,7 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             var dir = Path.Combine(Root, path.TrimEnd('/'));
-            if (!Directory.Exists(dir))
-            {
-                Missing.Add(path + "/ (" + typeof(T).Name + "[])");
-                return new T[0];
-            }
+            if (!Directory.Exists(dir)) return new T[0];
             var exts = ExtensionsFor(typeof(T));
             return Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
                 .Where(f => exts.Contains(Path.GetExtension(f)))
@@ -118,7 +109,6 @@ namespace UnityEngine
         static GameObject BuildNode(JsonElement node, Transform parent, string defaultName, List<Action> links)
         {
             var go = new GameObject(node.TryGetProperty("name", out var n) ? n.GetString() : defaultName);
-            if (node.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
             if (parent != null) go.transform.SetParent(parent, false);
             if (node.TryGetProperty("position", out var p)) go.transform.localPosition = (Vector3)Convert(p, typeof(Vector3));
             if (node.TryGetProperty("scale", out var s)) go.transform.localScale = (Vector3)Convert(s, typeof(Vector3));

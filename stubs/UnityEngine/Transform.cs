@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Quaternion rotation { get; set; }
-        public Quaternion localRotation { get; set; }
 
         public Transform parent
         {
@@ -21,8 +19,6 @@ namespace UnityEngine
         }
 
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => _children.Count;
-        public Transform GetChild(int index) => _children[index];
 
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
@@ -67,8 +63,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public void Translate(Vector3 translation) => position += translation;
 
         /// <summary>A child by name, or by a path "a/b" of names.</summary>
         public Transform Find(string n)
