@@ -67,11 +67,13 @@ namespace ColoredCrossroads
 		{
 			this._isBlink = true;
 			this.SetSprite(_glareSprite);
+			this.InvokeRepeating("BlinkStep", 0.2f, 0.2f);
 		}
 
 		public void StopBlink()
 		{
 			this._isBlink = false;
+			this.CancelInvoke("BlinkStep");
 			this.SetSprite(this._normalSprite);
 		}
 

@@ -98,6 +98,9 @@ namespace Tests
             var tree = OnBoard("tree-1");
             Play.Click(At(panel.MagnifierPlus));
             Assert.True(panel.MagnifierPlus.IsBlink);
+            var glare = panel.MagnifierPlus.GetSpriteRenderer().sprite;
+            Play.Wait(0.25f);
+            Assert.NotEqual(glare, panel.MagnifierPlus.GetSpriteRenderer().sprite);
             Play.Click(At(tree));
             Assert.Equal(1.1f, tree.transform.localScale.y, 4);
 
