@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not the real engine): an Animator driven by a controller file (JSON, see the
-// README): states with a length, transitions on triggers, bools, floats or the end of a state, the state's
+// README): states with a length, transitions on triggers, bools or the end of a state, the state's
 // StateMachineBehaviours and timed events, and a local position a state puts its object at. No picture is animated.
 using System;
 using System.Collections.Generic;
@@ -38,7 +38,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => _bools[name] = value;
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
         public void SetFloat(string name, float value) => _floats[name] = value;
-        public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetTrigger(string name) => _triggers.Add(name);
         public void ResetTrigger(string name) => _triggers.Remove(name);
 
@@ -95,7 +94,7 @@ namespace UnityEngine
             foreach (var e in state.Events)
             {
                 if (_state != state || !IsAlive) return;
-                if (e.Time > from && e.Time <= to) gameObject.SendMessage(e.Function, e.Argument);
+                if (e.Time > from && e.Time <= to) gameObject.SendMessage(e.Function);
             }
         }
 
@@ -130,8 +129,6 @@ namespace UnityEngine
             if (t.Exit && _time < _state.Length) return false;
             if (t.Trigger != null && !_triggers.Contains(t.Trigger)) return false;
             if (t.Bool != null && GetBool(t.Bool) != t.Value) return false;
-            if (t.Float != null && t.Greater.HasValue && !(GetFloat(t.Float) > t.Greater.Value)) return false;
-            if (t.Float != null && t.Less.HasValue && !(GetFloat(t.Float) < t.Less.Value)) return false;
             return true;
         }
 
@@ -149,14 +146,12 @@ namespace UnityEngine
         {
             public float Time;
             public string Function;
-            public object Argument;
         }
 
         class TransitionDef
         {
-            public string From, To, Trigger, Bool, Float;
+            public string From, To, Trigger, Bool;
             public bool Value, Exit;
-            public float? Greater, Less;
         }
 
         class ControllerDef
@@ -194,7 +189,6 @@ namespace UnityEngine
                             {
                                 Time = e.TryGetProperty("time", out var et) ? et.GetSingle() : 0f,
                                 Function = e.GetProperty("function").GetString(),
-                                Argument = e.TryGetProperty("arg", out var a) ? Arg(a) : null,
                             });
                         }
                     }
@@ -206,13 +200,11 @@ namespace UnityEngine
                     foreach (var t in ts.EnumerateArray())
                     {
                         string Str(string k) => t.TryGetProperty(k, out var e) ? e.GetString() : null;
-                        float? Num(string k) => t.TryGetProperty(k, out var e) ? e.GetSingle() : (float?)null;
                         var tr = new TransitionDef
                         {
-                            From = Str("from") ?? "Any", To = Str("to"), Trigger = Str("trigger"), Bool = Str("bool"), Float = Str("float"),
+                            From = Str("from") ?? "Any", To = Str("to"), Trigger = Str("trigger"), Bool = Str("bool"),
                             Value = !t.TryGetProperty("value", out var v) || v.GetBoolean(),
                             Exit = t.TryGetProperty("exit", out var x) && x.GetBoolean(),
-                            Greater = Num("greater"), Less = Num("less"),
                         };
                         if (!def.States.ContainsKey(tr.To)) throw new InvalidOperationException(path + ": no state " + tr.To);
                         def.Transitions.Add(tr);
@@ -221,13 +213,6 @@ namespace UnityEngine
                 Cache[path] = def;
                 return def;
             }
-
-            static object Arg(JsonElement a) => a.ValueKind switch
-            {
-                JsonValueKind.String => a.GetString(),
-                JsonValueKind.Number => a.TryGetInt32(out var i) ? i : (object)a.GetSingle(),
-                _ => null,
-            };
         }
     }
 }
