@@ -181,19 +181,6 @@ namespace UnityEngine
                 return new Color(Get("r"), Get("g"), Get("b"), Get("a"));
             }
             if (typeof(Object).IsAssignableFrom(type)) return Resources.Load(v.GetString(), type);
-            if (type.IsArray)
-            {
-                var items = v.EnumerateArray().Select(e => Convert(e, type.GetElementType())).ToArray();
-                var array = Array.CreateInstance(type.GetElementType(), items.Length);
-                for (int i = 0; i < items.Length; i++) array.SetValue(items[i], i);
-                return array;
-            }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var list = (IList)Activator.CreateInstance(type);
-                foreach (var e in v.EnumerateArray()) list.Add(Convert(e, type.GetGenericArguments()[0]));
-                return list;
-            }
             throw new InvalidOperationException("Cannot set a field of type " + type + " from a prefab");
         }
     }
