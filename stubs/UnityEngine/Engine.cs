@@ -63,11 +63,6 @@ namespace UnityEngine
             {
                 if (a.IsAlive) Guard(() => a.Tick(dt));
             }
-            foreach (var b in behaviours)
-            {
-                if (b._started && b.enabled && b.IsAlive) Call(b, "LateUpdate");
-            }
-
             DestroyDue();
             InFrame = false;
             if (_pendingScene != null)
@@ -110,7 +105,7 @@ namespace UnityEngine
         }
 
         /// <summary>Nearest the camera: smallest z, then the front-most sorting layer, then the highest order.</summary>
-        public static Collider2D Frontmost(IEnumerable<Collider2D> colliders) =>
+        internal static Collider2D Frontmost(IEnumerable<Collider2D> colliders) =>
             colliders.OrderBy(c => c.transform.position.z)
                 .ThenByDescending(c => c.GetComponent<SpriteRenderer>()?.sortingLayerID ?? 0)
                 .ThenByDescending(c => c.GetComponent<SpriteRenderer>()?.sortingOrder ?? 0)
@@ -146,17 +141,14 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour mb) || !mb.IsAlive) return;
             Call(mb, "Awake");
-            if (mb.enabled && mb.IsAlive) Call(mb, "OnEnable");
         }
 
-        /// <summary>Calls the named method, public or private, with no argument or the one given; an exception is
-        /// logged, as the engine does, and the frame goes on.</summary>
-        internal static void Call(MonoBehaviour target, string name, object arg = null)
+        /// <summary>Calls the named method, public or private, without arguments; an exception is logged, as the
+        /// engine does, and the frame goes on.</summary>
+        internal static void Call(MonoBehaviour target, string name)
         {
             var m = FindMethod(target.GetType(), name);
-            if (m == null) return;
-            var args = m.GetParameters().Length == 0 ? null : new[] { arg };
-            Guard(() => m.Invoke(target, args));
+            if (m != null) Guard(() => m.Invoke(target, null));
         }
 
         static void Guard(Action action)
@@ -180,7 +172,7 @@ namespace UnityEngine
             for (var t = type; t != null && found == null; t = t.BaseType)
             {
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
             }
             return _methods[(type, name)] = found;
         }
@@ -223,11 +215,7 @@ namespace UnityEngine
             {
                 if (go._destroyed) return;
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-                foreach (var c in go.Components.ToArray())
-                {
-                    if (c is MonoBehaviour mb && mb.IsAlive) Call(mb, "OnDestroy");
-                    c._destroyed = true;
-                }
+                foreach (var c in go.Components) c._destroyed = true;
                 go._destroyed = true;
                 go.transform.DetachFromParent();
                 Objects.Remove(go);
@@ -235,7 +223,6 @@ namespace UnityEngine
             }
             else if (obj is Component c && !c._destroyed)
             {
-                if (c is MonoBehaviour mb && mb.IsAlive) Call(mb, "OnDestroy");
                 c._destroyed = true;
                 c.gameObject.Detach(c);
                 _invokes.RemoveAll(i => ReferenceEquals(i.Target, c));

@@ -36,11 +36,6 @@ namespace UnityEngine
             if (!_isAsset) Engine.Objects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
         internal override bool IsAlive => !_destroyed;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -84,11 +79,11 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the named method (public or private) on every component that has it.</summary>
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName)
         {
             foreach (var c in Components.ToArray())
             {
-                if (c.IsAlive && c is MonoBehaviour mb) Engine.Call(mb, methodName, value);
+                if (c.IsAlive && c is MonoBehaviour mb) Engine.Call(mb, methodName);
             }
         }
 
@@ -146,7 +141,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Engine messages (Awake, Start, Update, OnDestroy, OnMouseUpAsButton ...) are found by name, public or
+    /// <summary>Engine messages (Awake, Start, Update, OnMouseUpAsButton) are found by name, public or
     /// private. Invoke and InvokeRepeating run on the game clock.</summary>
     public class MonoBehaviour : Behaviour
     {

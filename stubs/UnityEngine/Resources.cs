@@ -24,14 +24,14 @@ namespace UnityEngine
 
         static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
 
-        static readonly string[] AnyExtensions = { ".prefab", ".png", ".wav", ".json", ".txt", ".controller" };
+        static readonly string[] AnyExtensions = { ".prefab", ".png", ".wav", ".json", ".txt" };
 
         static string[] ExtensionsFor(Type t)
         {
             if (t == typeof(GameObject)) return new[] { ".prefab" };
             if (t == typeof(Sprite)) return new[] { ".png" };
             if (t == typeof(AudioClip)) return new[] { ".wav" };
-            if (t == typeof(TextAsset)) return new[] { ".json", ".txt", ".bytes" };
+            if (t == typeof(TextAsset)) return new[] { ".json", ".txt" };
             return AnyExtensions;
         }
 
