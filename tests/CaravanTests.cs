@@ -14,15 +14,13 @@ namespace Tests
     {
         static CaravanSpriteHandler Caravan => Object.FindObjectOfType<CaravanSpriteHandler>();
 
-        static string State(Component c) => c.GetComponent<Animator>().CurrentStateName;
-
         static bool Frozen => UserInputManager.instance.FreezeEvents;
 
         /// <summary>Clicks the caravan tab and waits until the caravan stands shown and takes clicks.</summary>
         static void Open()
         {
             Play.Click(Object.FindObjectOfType<TabCaravanHandler>().transform.position);
-            Assert.True(Play.Until(() => State(Caravan) == "Stay On Right" && !Frozen, 3f));
+            Assert.True(Play.Until(() => Play.State(Caravan) == "Stay On Right" && !Frozen, 3f));
         }
 
         static void ClickOn<T>() where T : Component => Play.Click(Object.FindObjectOfType<T>().transform.position);
@@ -37,7 +35,7 @@ namespace Tests
             Open();
             ClickOn<PosterSpriteHandler>();
             ClickOn<PosterSpriteHandler>();
-            Assert.True(Play.Until(() => State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C", 1f));
+            Assert.True(Play.Until(() => Play.State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C", 1f));
             Assert.Equal(PlayRules.C, GlobalData.instance.GetItem<PlayRules>("map-rule"));
 
             Hide();
@@ -45,8 +43,8 @@ namespace Tests
             var reloaded = Object.FindObjectOfType<CCFieldHandler>();
             Assert.Equal(PlayRules.C, reloaded.ActualPlayRule);
             Assert.IsType<GameRuleEngineC>(Play.Get<GameRulesEngine>(reloaded, "_gameRuleEngine"));
-            Assert.True(Play.Until(() => State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C" && !Frozen, 4f));
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Assert.True(Play.Until(() => Play.State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C" && !Frozen, 4f));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -59,7 +57,7 @@ namespace Tests
                 ClickOn<ParrotSpriteHandler>();
                 Assert.Equal(level, GlobalData.instance.GetItem<int>("map-level"));
                 Assert.Equal("Textures/ColoredCrossroads/MapIndexes/level-" + level, GameObject.Find("IndexHandler").GetComponent<SpriteRenderer>().sprite.path);
-                Assert.True(Play.Until(() => State(Caravan) == "Stay On Right", 2f));
+                Assert.True(Play.Until(() => Play.State(Caravan) == "Stay On Right", 2f));
             }
 
             Hide();
@@ -67,7 +65,7 @@ namespace Tests
             Play.Wait(0.5f);
             var reloaded = Object.FindObjectOfType<CCFieldHandler>();
             Assert.Equal("Textures/ColoredCrossroads/Zoo/Level/1/field", reloaded.GetComponent<SpriteRenderer>().sprite.path);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -78,7 +76,7 @@ namespace Tests
             Assert.True(Frozen);
             Assert.False(Play.Thomas.GetComponent<SpriteRenderer>().enabled);
             Assert.True(Play.Get<bool>(field, "_pausedGame"));
-            Assert.Equal("Show", State(Caravan));
+            Assert.Equal("Show", Play.State(Caravan));
             Assert.Equal(Vector2.zero, (Vector2)Caravan.transform.localPosition);
             Assert.NotNull(Object.FindObjectOfType<ViewLevelHandler>());
             Assert.True(Play.Until(() => !Frozen, 3f));
@@ -87,7 +85,7 @@ namespace Tests
             Assert.True(Frozen);
             Play.Wait(4f);
             Assert.False(Frozen);
-            Assert.Equal("Stay On Left", State(Caravan));
+            Assert.Equal("Stay On Left", Play.State(Caravan));
             Assert.True(Play.Thomas.GetComponent<SpriteRenderer>().enabled);
             Assert.False(Play.Get<bool>(field, "_pausedGame"));
             Assert.Empty(Object.FindObjectsOfType<TransparentRectSpriteHandler>());
@@ -96,7 +94,7 @@ namespace Tests
 
             Open();
             Assert.Single(Object.FindObjectsOfType<TransparentRectSpriteHandler>());
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -111,12 +109,12 @@ namespace Tests
             Assert.Contains("smoke on Sound manager", AudioSource.Started);
 
             ClickOn<SmokeSpriteHandlerClick>();
-            Assert.Equal("Run Back To Menu", State(Caravan));
+            Assert.Equal("Run Back To Menu", Play.State(Caravan));
             Assert.Empty(Object.FindObjectsOfType<SmokeSpriteHandlerClick>());
             Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "Menu", 3f));
             Assert.NotNull(Object.FindObjectOfType<ColoredCrossroads.Menu.MenuHandler>());
             Assert.Null(Object.FindObjectOfType<CCFieldHandler>());
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Tests
             Assert.Equal(-6.86f, panel.transform.position.y, 3);
             Assert.Contains(AudioSource.Started, s => s.StartsWith("eject"));
             Assert.Contains(AudioSource.Started, s => s.StartsWith("reeject"));
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -60,7 +60,7 @@ namespace Tests
 
             Play.Drag(At(tree), At(tree) + new Vector2(0f, 0.8f));
             Assert.Equal(before + 1, Object.FindObjectsOfType<GeneralCoulisseHandler>().Length);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -77,7 +77,7 @@ namespace Tests
             DragBy(palm, new Vector2(0f, -6.5f));
             Play.Wait(1f);
             Assert.True(palm == null);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -88,7 +88,7 @@ namespace Tests
             Play.Click(At(palm) + new Vector2(0f, 0.3f));
             Assert.Equal(-0.9f, palm.transform.localScale.x, 3);
             AssertAt(new Vector2(-1.9f, 0.1f), palm);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -110,7 +110,7 @@ namespace Tests
             Assert.Equal(0.99f, tree.transform.localScale.y, 4);
             DragBy(tree, new Vector2(2f, 0f));
             AssertAt(new Vector2(-1f, 2.6f), tree);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -131,7 +131,7 @@ namespace Tests
             Assert.Equal(-1f, tree.transform.position.x, 3);
             DragBy(tree, new Vector2(2f, 0f));
             Assert.Equal(1f, tree.transform.position.x, 3);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -160,7 +160,7 @@ namespace Tests
             Assert.Equal(-5.3f, row[0].LeftBorderCoordinate, 3);
             Assert.True(left.Enabled);
             Assert.False(right.Enabled);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
     }
 }

@@ -26,15 +26,9 @@ namespace Tests
             ClickTab();
         }
 
-        static string State(Component c) => c.GetComponent<Animator>().CurrentStateName;
-
-        static bool Heard(string clip) => AudioSource.Started.Any(s => s.StartsWith(clip + " "));
-
         static bool Near(Vector2 a, Vector2 b) => Vector2.Distance(a, b) < 0.01f;
 
-        static void NoExceptions() => Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
-
-        static void ClickCommand(string name) => Play.Click(Object.FindObjectsOfType<CommandPanelButton>().First(b => b._commandName == name).transform.position);
+        static void NoExceptions() => Play.AssertNoExceptions();
 
         [Fact]
         public void TheTabSlidesOutTheRulesDummiesThatPlaceAndTakeBackHelpers()
@@ -57,7 +51,7 @@ namespace Tests
             ClickTab();
             Assert.False(Panel.Ejected);
             Assert.Null(Find<Dovecote_Dummy>());
-            NoExceptions();
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -71,7 +65,7 @@ namespace Tests
             var owl = Find<Owl>();
             RuleFRoundTests.PlaceOn(repre, rules.StartNodeName, route[0].SymbolName);
             RuleFRoundTests.PlaceOn(repre, rules.DestinationNodeName, route[-1].SymbolName);
-            Play.Click((Vector2)Play.Thomas.transform.position + new Vector2(0f, -0.5f));
+            Play.ClickThomas();
             Input.PressKey("s");
 
             Assert.True(Play.Until(() => owl.ExistsTextBubble, 40f));
@@ -79,15 +73,15 @@ namespace Tests
             Assert.True(Near(port, owl.transform.position));
             Assert.False(Play.Thomas.IsWalking());
             Assert.True(Vector2.Distance(port, Play.Thomas.transform.position) > 0.5f);
-            Assert.True(Heard("stop-before-owl-01") && Heard("iam-happy-owl"));
+            Assert.True(Play.Heard("stop-before-owl-01") && Play.Heard("iam-happy-owl"));
             Assert.NotEmpty(Find<OwlTextBubble>().GetComponentInChildren<TextMesh>().text);
 
             Play.Click(owl.transform.position + new Vector3(0f, 0.3f));
             Assert.True(Play.Until(() => Play.ThomasState == "Walking", 10f));
-            Assert.Equal("At Home", State(owl));
+            Assert.Equal("At Home", Play.State(owl));
             Assert.True(Near(new Vector2(-1f, -2.05f), owl.transform.position));
             Assert.Null(Find<OwlTransparentRectClick>());
-            NoExceptions();
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -110,19 +104,19 @@ namespace Tests
             }
             Assert.True(onRoad.moleHill && other.moleHill);
 
-            ClickCommand(repre.GetPrefixCoulisseName(cross));
-            Assert.True(Play.Until(() => State(mole) == "Stop The Clown", 20f));
+            Play.ClickCommand(repre.GetPrefixCoulisseName(cross));
+            Assert.True(Play.Until(() => Play.State(mole) == "Stop The Clown", 20f));
             Assert.False(Play.Thomas.IsWalking());
             Assert.True(Play.Until(() => Play.Thomas.IsWalking() && mole.Interactable, 7f));
             Play.Drag(mole.transform.position, repre.getNodeByName("i6").XY);
-            Assert.True(Heard("not-now"));
+            Assert.True(Play.Heard("not-now"));
             Assert.True(Play.Until(() => Near(repre.getNodeByName(start).XY, Play.Thomas.transform.position), 20f));
 
             var hill = onRoad.moleHill;
             Assert.True(Play.Until(() => spade.Interactable, 5f));
             Play.Drag(spade.transform.position, onRoad.middleRouteXY);
             Assert.Null(onRoad.moleHill);
-            Assert.Equal("Bury", State(hill));
+            Assert.Equal("Bury", Play.State(hill));
             Assert.True(Play.Until(() => spade.Interactable && Near(spade.transform.localPosition, spade._homePosition), 3f));
 
             hill = other.moleHill;
@@ -131,8 +125,8 @@ namespace Tests
             Assert.Null(Panel.MoleHomeHill);
             Assert.NotNull(Find<HomeHill_Dummy>());
             Assert.Null(other.moleHill);
-            Assert.Equal("Bury", State(hill));
-            NoExceptions();
+            Assert.Equal("Bury", Play.State(hill));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -146,14 +140,14 @@ namespace Tests
             Assert.True(Play.Until(() => mole.Interactable, 5f));
 
             Play.Drag(home, repre.getNodeByName("c1").XY);
-            Assert.True(Heard("no-on-crossing"));
-            Assert.Equal("Talk", State(mole));
+            Assert.True(Play.Heard("no-on-crossing"));
+            Assert.Equal("Talk", Play.State(mole));
             Assert.True(Play.Until(() => mole.Interactable, 3f));
             Play.Wait(0.5f);
-            Assert.Equal("On Idle", State(mole));
+            Assert.Equal("On Idle", Play.State(mole));
             Assert.True(Near(home, mole.transform.position));
             Assert.All(repre.InsideNodes, n => Assert.Null(n.moleHill));
-            NoExceptions();
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -164,17 +158,17 @@ namespace Tests
             Place<Dovecote_Dummy>(new Vector2(-1f, -2.5f));
             var dovecote = Find<Dovecote>();
 
-            ClickCommand("lion");
-            Assert.Equal("Pigeons Flying", State(dovecote));
+            Play.ClickCommand("lion");
+            Assert.Equal("Pigeons Flying", Play.State(dovecote));
             Assert.False(dovecote.Interactable);
-            ClickCommand("elephant");
-            Assert.True(Heard("click-bad"));
+            Play.ClickCommand("elephant");
+            Assert.True(Play.Heard("click-bad"));
             Assert.Equal("questionmark", route[-1].SymbolName);
 
             Assert.True(Play.Until(() => route[-1].SymbolName == "lion", 10f));
             Assert.True(Play.Until(() => dovecote.Interactable, 2f));
             Assert.DoesNotContain(dovecote.GetComponentsInChildren<MonoBehaviour>(), b => b.name == "Pigeon");
-            NoExceptions();
+            Play.AssertNoExceptions();
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Tests
             }
             ClickBoth(true);
             ClickBoth(false);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace Tests
             Assert.Equal(WorldType.Zoo, GlobalData.instance.GetItem<WorldType>("world"));
             Assert.Equal(3, GlobalData.instance.GetItem<int>("map-level"));
             Assert.Equal(PlayRules.F, Object.FindObjectOfType<CCFieldHandler>().ActualPlayRule);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace Tests
             Assert.Equal(30f, caravan.transform.position.x);
             Assert.Equal(new[] { "door on Sound manager", "run (loop) on Looping sound object" }, AudioSource.Started);
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
     }
 }

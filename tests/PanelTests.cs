@@ -28,7 +28,7 @@ namespace Tests
             Play.Wait(1f);
             Assert.Equal(top, route.transform.position.y, 3);
             Assert.DoesNotContain(route.transform.Cast<Transform>(), t => t.GetComponent<SpriteRenderer>().sprite.path.EndsWith("/rope"));
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]

@@ -67,6 +67,20 @@ namespace Tests
             return condition();
         }
 
-        public static bool NoExceptions => !Debug.Lines.Any(l => l.StartsWith("Exception"));
+        /// <summary>A click on Thomas's lower half (pieces may stand over his head).</summary>
+        public static void ClickThomas() => Click((Vector2)Thomas.transform.position + new Vector2(0f, -0.5f));
+
+        /// <summary>A click on the command panel's button of that symbol.</summary>
+        public static void ClickCommand(string name) =>
+            Click(Object.FindObjectsOfType<CommandPanelButton>().First(b => b._commandName == name).transform.position);
+
+        public static string State(Component c) => c.GetComponent<Animator>().CurrentStateName;
+
+        /// <summary>True when a clip of that name was started.</summary>
+        public static bool Heard(string clip) => AudioSource.Started.Any(s => s.StartsWith(clip + " "));
+
+        /// <summary>No exception was logged in the game's code (the log is shown when one was).</summary>
+        public static void AssertNoExceptions() =>
+            Xunit.Assert.False(Debug.Lines.Any(l => l.StartsWith("Exception")), string.Join("\n", Debug.Lines));
     }
 }

@@ -27,14 +27,14 @@ namespace Tests
             var route = Play.Get<RoutePanel>(field, "_routePanel");
             PlaceOn(repre, start, route[0].SymbolName);
             PlaceOn(repre, end, route[-1].SymbolName);
-            Play.Click((Vector2)Play.Thomas.transform.position + new Vector2(0f, -0.5f));
+            Play.ClickThomas();
 
             Assert.True(Play.Until(() => Play.ThomasState == "Walking", 3f));
             Assert.True(Play.Until(() => Play.ThomasState == "Joyance", 60f));
             Assert.Equal(repre.getNodeByName(end).XY, (Vector2)Play.Thomas.transform.position);
             Assert.True(Play.Until(() => rules.StartNodeName == end && Play.ThomasState == "Sit Down", 20f));
             Assert.NotEqual(end, rules.DestinationNodeName);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
@@ -48,14 +48,14 @@ namespace Tests
             PlaceOn(repre, start, route[0].SymbolName);
             var wrong = Object.FindObjectsOfType<DummyDestinationCoulisse>().First(c => c.IsOnPanel && c.PrefixName != route[-1].SymbolName);
             PlaceOn(repre, end, wrong.PrefixName);
-            Play.Click((Vector2)Play.Thomas.transform.position + new Vector2(0f, -0.5f));
+            Play.ClickThomas();
 
             Assert.True(Play.Until(() => Play.ThomasState == "Cry", 60f));
             Assert.NotEqual(repre.getNodeByName(end).XY, (Vector2)Play.Thomas.transform.position);
-            Play.Click((Vector2)Play.Thomas.transform.position + new Vector2(0f, -0.5f));
+            Play.ClickThomas();
             Assert.True(Play.Until(() => Play.ThomasState == "Sit Down", 60f));
             Assert.Equal(repre.getNodeByName(start).XY, (Vector2)Play.Thomas.transform.position);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
     }
 }

@@ -13,12 +13,6 @@ namespace Tests
         static CCFieldHandler _field;
         static RoutePanel Route => Play.Get<RoutePanel>(_field, "_routePanel");
         static Vector2 Node(string name) => Play.Get<CCRepreEngine>(_field, "_repreEngine").getNodeByName(name).XY;
-        static bool Heard(string clip) => AudioSource.Started.Any(s => s.StartsWith(clip + " "));
-
-        static void Command(string name) =>
-            Play.Click(Object.FindObjectsOfType<CommandPanelButton>().First(b => b._commandName == name).transform.position);
-
-        static void ClickThomas() => Play.Click((Vector2)Play.Thomas.transform.position + new Vector2(0f, -0.5f));
 
         /// <summary>Runs until Thomas stands idle on the node (a leg under A and B).</summary>
         static void WalkTo(string node) =>
@@ -39,24 +33,24 @@ namespace Tests
             Play.Wait(8f);
             Assert.Equal("d1", rules.StartNodeName);
             Assert.Equal("elephant", Route[0].SymbolName);
-            Assert.True(Play.NoExceptions, string.Join("\n", Debug.Lines));
+            Play.AssertNoExceptions();
         }
 
         [Fact]
         public void RuleA_BorderingSymbolsWalkAndFinish_OthersAreRefused_SpeedStickAndRoutePanelWalkBack()
         {
             var rules = Start(PlayRules.A);
-            Command("monkey");
-            Assert.True(Heard("click-bad"));
+            Play.ClickCommand("monkey");
+            Assert.True(Play.Heard("click-bad"));
             Assert.Equal(1, Route.Count);
 
             var stick = Object.FindObjectOfType<ThomasSpeedStick>();
             var stickAt = (Vector2)stick.transform.position + new Vector2(0f, 0.3f);
-            Command("balon-blue");
+            Play.ClickCommand("balon-blue");
             Assert.True(Play.Until(() => Play.ThomasState == "Walking", 1f));
             Play.Click(stickAt);
             Assert.EndsWith("SpeedStick/02", stick.GetSpriteRenderer().sprite.path);
-            Assert.True(Heard("walk-fast"));
+            Assert.True(Play.Heard("walk-fast"));
             WalkTo("c2");
             Assert.Equal("Fly Up", _field.GetBalloonByNodeName("c2").GetComponent<Animator>().CurrentStateName);
 
@@ -67,11 +61,11 @@ namespace Tests
             WalkTo("d2");
             Assert.Equal(1, Route.Count);
 
-            Command("balon-blue");
+            Play.ClickCommand("balon-blue");
             WalkTo("c2");
-            Command("balon-red");
+            Play.ClickCommand("balon-red");
             WalkTo("c1");
-            Command("elephant");
+            Play.ClickCommand("elephant");
             FinishesOnTheElephant(rules);
             Assert.Equal(1, Route.Count);
         }
@@ -86,18 +80,18 @@ namespace Tests
             Assert.EndsWith("Destination/elephant/primary", symbol.GetComponent<SpriteRenderer>().sprite.path);
             Assert.True(Play.Thomas.transform.Find("Bubble/bubble").GetComponent<SpriteRenderer>().bounds.Contains(symbol.position));
 
-            Command("balon-blue");
+            Play.ClickCommand("balon-blue");
             WalkTo("c2");
-            Command("balon-red");
+            Play.ClickCommand("balon-red");
             WalkTo("c1");
-            Command("penguin");
+            Play.ClickCommand("penguin");
             WalkTo("d5");
-            Assert.True(Heard("on-incorrect-finish-01"));
+            Assert.True(Play.Heard("on-incorrect-finish-01"));
             Assert.Equal("d2", rules.StartNodeName);
 
-            Command("balon-red");
+            Play.ClickCommand("balon-red");
             WalkTo("c1");
-            Command("elephant");
+            Play.ClickCommand("elephant");
             FinishesOnTheElephant(rules);
         }
 
@@ -106,13 +100,13 @@ namespace Tests
         {
             var rules = Start(PlayRules.C);
             Assert.Equal("questionmark", Route[-1].SymbolName);
-            Command("balon-green");
-            Assert.True(Heard("click-bad"));
+            Play.ClickCommand("balon-green");
+            Assert.True(Play.Heard("click-bad"));
             Assert.Equal("questionmark", Route[-1].SymbolName);
 
-            Command("elephant");
+            Play.ClickCommand("elephant");
             Assert.Equal("elephant", Route[-1].SymbolName);
-            ClickThomas();
+            Play.ClickThomas();
             FinishesOnTheElephant(rules);
         }
 
@@ -121,13 +115,13 @@ namespace Tests
         {
             var rules = Start(PlayRules.D);
             Assert.Equal("questionmark", Route[1].SymbolName);
-            Command("lion");
-            Assert.True(Heard("click-bad"));
+            Play.ClickCommand("lion");
+            Assert.True(Play.Heard("click-bad"));
             Assert.Equal("questionmark", Route[1].SymbolName);
 
-            Command("balon-blue");
+            Play.ClickCommand("balon-blue");
             Assert.Equal("balon-blue", Route[1].SymbolName);
-            ClickThomas();
+            Play.ClickThomas();
             FinishesOnTheElephant(rules);
         }
 
@@ -135,21 +129,21 @@ namespace Tests
         public void RuleE_BalloonsAndTheTargetMakeTheRoute_ARoutePanelClickRemovesTheLast_AFullPanelIsRefused()
         {
             var rules = Start(PlayRules.E);
-            Command("balon-blue");
-            Command("balon-green");
+            Play.ClickCommand("balon-blue");
+            Play.ClickCommand("balon-green");
             Play.Click(Route[-1].transform.position);
             Assert.Equal("balon-blue", Route[-1].SymbolName);
-            Command("balon-red");
-            Command("elephant");
-            ClickThomas();
+            Play.ClickCommand("balon-red");
+            Play.ClickCommand("elephant");
+            Play.ClickThomas();
             FinishesOnTheElephant(rules);
 
             foreach (var balloon in new[] { "balon-red", "balon-blue", "balon-green" }.SelectMany(b => Enumerable.Repeat(b, 3)))
-                Command(balloon);
+                Play.ClickCommand(balloon);
             Assert.True(Route.IsFull);
             AudioSource.Started.Clear();
-            Command("balon-yellow");
-            Assert.True(Heard("panel-is-full-01"));
+            Play.ClickCommand("balon-yellow");
+            Assert.True(Play.Heard("panel-is-full-01"));
             Assert.Equal(10, Route.Count);
             Play.Wait(1f);
             Assert.True(Object.FindObjectOfType<HandIconClick>().GetComponent<SpriteRenderer>().enabled);
