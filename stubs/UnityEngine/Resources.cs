@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (not the real engine): Resources read the Resources folder beside the assembly;
 // prefabs are JSON files in the stand-in's own format (see the README).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
