@@ -30,6 +30,15 @@ namespace Tests
             Play.ClickThomas();
 
             Assert.True(Play.Until(() => Play.ThomasState == "Walking", 3f));
+
+            // While he walks a panel piece may not move: the drag is refused and it stays home.
+            AudioSource.Started.Clear();
+            var other = Object.FindObjectsOfType<DummyDestinationCoulisse>().First(c => c.IsOnPanel);
+            Play.Drag(other.transform.position, Vector2.zero);
+            Assert.True(Play.Heard("click-bad") || Play.Heard("NotNow"));
+            Assert.True(other.IsOnPanel);
+            Assert.DoesNotContain(Play.Get<System.Collections.Generic.List<DestinationNode>>(repre, "_destinations"), n => n.DummyCoulisse == other);
+
             Assert.True(Play.Until(() => Play.ThomasState == "Joyance", 60f));
             Assert.Equal(repre.getNodeByName(end).XY, (Vector2)Play.Thomas.transform.position);
             Assert.True(Play.Until(() => rules.StartNodeName == end && Play.ThomasState == "Sit Down", 20f));

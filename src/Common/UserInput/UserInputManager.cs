@@ -99,20 +99,19 @@ namespace Common.UserInput {
         }
       }
 
-      // The nearest draggable consumer on the hit object or a parent; the object holding it is
-      // what follows the mouse.
+      // The nearest drag consumer on the hit object or a parent gets the drag start and end even
+      // when not draggable; the object holding a draggable one follows the mouse.
       for (Transform holder = hit.transform; holder != null && _dragConsumer == null; holder = holder.parent) {
-        foreach (IDragConsumer dragConsumer in holder.GetComponents<IDragConsumer>()) {
-          if (dragConsumer.IsDraggable) {
-            _dragConsumer = dragConsumer;
-            _dragTransform = holder;
-            break;
-          }
+        _dragConsumer = holder.GetComponent<IDragConsumer>();
+        if (_dragConsumer != null && _dragConsumer.IsDraggable) {
+          _dragTransform = holder;
         }
       }
 
       if (_dragConsumer != null) {
-        _dragOffset = (Vector2)_dragTransform.position - mousePosition;
+        if (_dragTransform != null) {
+          _dragOffset = (Vector2)_dragTransform.position - mousePosition;
+        }
         _dragConsumer.OnUserDragStart();
       }
     }
