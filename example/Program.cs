@@ -18,7 +18,7 @@ namespace Example
             Engine.Step(Frame);
             Console.WriteLine("Commands: look | click X Y | drag X1 Y1 X2 Y2 | key K | wait S | quit");
             string line;
-            while (Prompt() && (line = Console.ReadLine()) != null)
+            while (!Application.QuitRequested && Prompt() && (line = Console.ReadLine()) != null)
             {
                 var p = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (p.Length == 0) continue;

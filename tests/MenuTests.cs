@@ -58,14 +58,16 @@ namespace Tests
         }
 
         [Fact]
-        public void TheExitButtonDrivesTheCaravanAway()
+        public void TheExitButtonDrivesTheCaravanAwayAndThenQuits()
         {
             Play.StartMenu();
             var caravan = Object.FindObjectOfType<CaravanHandler>();
 
             Play.Click(GameObject.Find("Exit").transform.position);
             Assert.True(InState(caravan, "Go To Exit"));
-            Assert.True(Play.Until(() => InState(caravan, "Gone"), 3f));
+            Play.Wait(2.6f);
+            Assert.False(Application.QuitRequested);
+            Assert.True(Play.Until(() => Application.QuitRequested && InState(caravan, "Gone"), 0.3f));
             Assert.Equal(30f, caravan.transform.position.x);
             Assert.Equal(new[] { "door on Sound manager", "run (loop) on Looping sound object" }, AudioSource.Started);
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);

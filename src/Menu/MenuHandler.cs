@@ -11,12 +11,15 @@ namespace ColoredCrossroads.Menu
 {
     /// <summary>
     /// The start menu: the music and sounds buttons mute or unmute, a world button sends the caravan
-    /// to that world and loads "Main", the exit button drives the caravan away.
+    /// to that world and loads "Main", the exit button drives the caravan away and then quits.
     /// </summary>
     public class MenuHandler : MonoHandler, IMessageReciever
     {
         // The length of the caravan's "Go To World" state (Controllers/MenuCaravan).
         private const float DriveOffSeconds = 2f;
+
+        // The exit drive is over when CaravanHandler.GotoExit stops the engine sound.
+        private const float ExitDriveSeconds = 2.75f;
 
         CaravanHandler _caravan;
         EventButtonMusicHandler _musicButton;
@@ -71,6 +74,11 @@ namespace ColoredCrossroads.Menu
             SceneManager.LoadScene("Main");
         }
 
+        private void _Quit()
+        {
+            Application.Quit();
+        }
+
         public void OnMessage(string messageName, string messageCommand, MonoHandler monoHandler)
         {
             switch (messageName)
@@ -97,6 +105,7 @@ namespace ColoredCrossroads.Menu
 
                 case "button-exit-clicked":
                     _caravan.GotoExit();
+                    Invoke("_Quit", ExitDriveSeconds);
                     break;
             }
         }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (not the real engine): the player loop that the host calls, the object list,
-// Awake/Start/Update and the other messages by name, Invoke on the game clock, destruction at the end of the frame
-// and scene loading.
+// Awake/Start/Update and the other messages by name, Invoke on the game clock, destruction at the end of the frame,
+// scene loading and the quit request.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,6 +86,7 @@ namespace UnityEngine
             Time.time = 0f;
             Time.deltaTime = 0f;
             Input.Reset();
+            Application.QuitRequested = false;
             Debug.Lines.Clear();
             AudioSource.Started.Clear();
         }
@@ -250,6 +251,17 @@ namespace UnityEngine
             ActiveScene = name;
             using (DeferAwake()) builder();
         }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        /// <summary>Host: true once the game has asked to quit; the host ends its loop.</summary>
+        public static bool QuitRequested { get; internal set; }
+
+        public static void Quit() => QuitRequested = true;
     }
 }
 
