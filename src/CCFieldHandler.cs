@@ -77,6 +77,7 @@ namespace ColoredCrossroads{
                 GlobalData.instance.SetItem<WorldType>("world", WorldType.Zoo);
                 GlobalData.instance.SetItem<int>("map-level", 3);
                 GlobalData.instance.SetItem<PlayRules>("map-rule", PlayRules.F);
+                GlobalData.instance.SetItem<IDictionary>("caravan", new Dictionary<string, object> { { "map-rule", PlayRules.F } });
             } 
             if (SoundManager.instance == null)
             {

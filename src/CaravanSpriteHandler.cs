@@ -46,8 +46,10 @@ namespace ColoredCrossroads {
 				RunFromMenu ();
 				IDictionary dict = new Dictionary<string, object> ();
 				// Clearing "start" marks the entry as handled in the passed dictionary, and a
-				// fresh empty dictionary replaces the stored "caravan" item.
+				// fresh dictionary holding only the rule replaces the stored "caravan" item, so
+				// the poster shows that rule after a reload.
 				caravanDict ["start"] = "";
+				dict ["map-rule"] = caravanDict ["map-rule"];
 				GlobalData.instance.SetItem<IDictionary> ("caravan", dict);
 			}
 			else {

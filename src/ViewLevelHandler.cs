@@ -38,6 +38,9 @@ namespace ColoredCrossroads
             _backgroundDown.SetName("BackgroundHandler");
             _backgroundDown.SetParent(transform);
             _worldType = world;
+            _backgroundDown.SetSprite(Resources.Load<Sprite>("Textures/ColoredCrossroads/" + world.ToString() + "/Level/" + indexOfLevel.ToString() + "/field-with-coulisses"));
+            _backgroundDown.gameObject.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
+            InvokeRepeating("InitVisibleBackgroundDownStep", 0, 0.05f);
 
             _backgroundUp = new GameObject().AddComponent<MonoSpriteHandler>();
             _backgroundUp.SortingLayer = "Drag";

@@ -33,25 +33,34 @@ namespace Tests
         {
             var field = Play.StartMain();
             Open();
+            Assert.Equal("Rule F", Play.State(Object.FindObjectOfType<PosterSpriteHandler>()));
             ClickOn<PosterSpriteHandler>();
             ClickOn<PosterSpriteHandler>();
-            Assert.True(Play.Until(() => Play.State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C", 1f));
-            Assert.Equal(PlayRules.C, GlobalData.instance.GetItem<PlayRules>("map-rule"));
+            Assert.True(Play.Until(() => Play.State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule B", 1f));
+            Assert.Equal(PlayRules.B, GlobalData.instance.GetItem<PlayRules>("map-rule"));
 
             Hide();
             Assert.True(Play.Until(() => !field, 4f));
             var reloaded = Object.FindObjectOfType<CCFieldHandler>();
-            Assert.Equal(PlayRules.C, reloaded.ActualPlayRule);
-            Assert.IsType<GameRuleEngineC>(Play.Get<GameRulesEngine>(reloaded, "_gameRuleEngine"));
-            Assert.True(Play.Until(() => Play.State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule C" && !Frozen, 4f));
+            Assert.Equal(PlayRules.B, reloaded.ActualPlayRule);
+            Assert.IsType<GameRuleEngineB>(Play.Get<GameRulesEngine>(reloaded, "_gameRuleEngine"));
+            Assert.True(Play.Until(() => Play.State(Object.FindObjectOfType<PosterSpriteHandler>()) == "Rule B" && !Frozen, 4f));
             Play.AssertNoExceptions();
         }
 
         [Fact]
-        public void ParrotClicksStepTheLevelPastFiveToOneAndHidingReloadsThatBoard()
+        public void ParrotClicksStepTheLevelPastFiveToOneAndHidingReloadsThatBoardUnderTheRuleFromTheMenu()
         {
-            var field = Play.StartMain();
+            Play.StartMenu();
+            GlobalData.instance.SetItem("map-level", 3);
+            GlobalData.instance.SetItem("map-rule", PlayRules.C);
+            Play.Click(GameObject.Find("Zoo").transform.position);
+            Assert.True(Play.Until(() => Caravan != null && Play.State(Caravan) == "Stay On Left" && !Frozen, 10f));
+            var field = Object.FindObjectOfType<CCFieldHandler>();
             Open();
+            var picture = GameObject.Find("BackgroundHandler").GetComponent<SpriteRenderer>();
+            Assert.Equal("Textures/ColoredCrossroads/Zoo/Level/3/field-with-coulisses", picture.sprite.path);
+            Assert.Equal(1f, picture.color.a, 3);
             foreach (var level in new[] { 4, 5, 1 })
             {
                 ClickOn<ParrotSpriteHandler>();
@@ -65,6 +74,7 @@ namespace Tests
             Play.Wait(0.5f);
             var reloaded = Object.FindObjectOfType<CCFieldHandler>();
             Assert.Equal("Textures/ColoredCrossroads/Zoo/Level/1/field", reloaded.GetComponent<SpriteRenderer>().sprite.path);
+            Assert.Equal("Rule C", Play.State(Object.FindObjectOfType<PosterSpriteHandler>()));
             Play.AssertNoExceptions();
         }
 

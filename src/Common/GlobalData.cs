@@ -31,8 +31,8 @@ namespace Common {
     }
 
     /// <summary>
-    /// A key that was never set gives default(T), e.g. null for "caravan" before the first
-    /// rule change.
+    /// A key that was never set gives default(T), e.g. 0 for "map-level" before the menu or
+    /// the caravan stored one.
     /// </summary>
     public T GetItem<T>(string key) {
       object item;
