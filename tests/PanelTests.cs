@@ -9,14 +9,12 @@ namespace Tests
     /// rule A (the board keeps its destination coulisses).</summary>
     public class PanelTests
     {
-        static readonly Vector2 AboveStuffPanel = new Vector2(0f, 0.2f);
-
         [Fact]
         public void RouteCogWheelLowersThePanelOnRopesAndASecondClickRaisesIt()
         {
             var field = Play.StartMain(1, PlayRules.A);
             var route = Play.Get<RoutePanel>(field, "_routePanel");
-            var wheel = (Vector2)Object.FindObjectOfType<RoutePanelCogWheel>().transform.position + AboveStuffPanel;
+            var wheel = (Vector2)Object.FindObjectOfType<RoutePanelCogWheel>().transform.position;
             float top = route.transform.position.y;
 
             Play.Click(wheel);
@@ -37,7 +35,7 @@ namespace Tests
             Play.StartMain(1, PlayRules.A);
             var buttons = Object.FindObjectsOfType<CommandPanelButton>();
             var home = buttons.Select(b => b.transform.position.y).ToArray();
-            var wheel = (Vector2)Object.FindObjectOfType<CommandPanelCogWheel>().transform.position + AboveStuffPanel;
+            var wheel = (Vector2)Object.FindObjectOfType<CommandPanelCogWheel>().transform.position;
 
             Play.Click(wheel);
             Assert.All(buttons.Select((b, i) => b.transform.position.y - home[i]), d => Assert.Equal(-0.5f, d, 3));

@@ -45,7 +45,7 @@ namespace Tests
             Assert.Equal(1, Route.Count);
 
             var stick = Object.FindObjectOfType<ThomasSpeedStick>();
-            var stickAt = (Vector2)stick.transform.position + new Vector2(0f, 0.3f);
+            var stickAt = (Vector2)stick.transform.position;
             Play.ClickCommand("balon-blue");
             Assert.True(Play.Until(() => Play.ThomasState == "Walking", 1f));
             Play.Click(stickAt);
