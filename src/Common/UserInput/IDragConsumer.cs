@@ -1,8 +1,8 @@
 namespace Common.UserInput {
 
   /// <summary>
-  /// While IsDraggable, a press on the object or a child makes UserInputManager drag this object
-  /// with the mouse until release.
+  /// A press on the object or a child gets OnUserDragStart, its release OnUserDragEnd; while
+  /// IsDraggable, UserInputManager also drags this object with the mouse until release.
   /// </summary>
   public interface IDragConsumer {
 
