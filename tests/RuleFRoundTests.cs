@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using ColoredCrossroads;
 using UnityEngine;
@@ -37,7 +38,7 @@ namespace Tests
             Play.Drag(other.transform.position, Vector2.zero);
             Assert.True(Play.Heard("click-bad") || Play.Heard("NotNow"));
             Assert.True(other.IsOnPanel);
-            Assert.DoesNotContain(Play.Get<System.Collections.Generic.List<DestinationNode>>(repre, "_destinations"), n => n.DummyCoulisse == other);
+            Assert.DoesNotContain(Play.Get<List<DestinationNode>>(repre, "_destinations"), n => n.DummyCoulisse == other);
 
             Assert.True(Play.Until(() => Play.ThomasState == "Joyance", 60f));
             Assert.Equal(repre.getNodeByName(end).XY, (Vector2)Play.Thomas.transform.position);

@@ -252,10 +252,7 @@ namespace UnityEngine
             using (DeferAwake()) builder();
         }
     }
-}
 
-namespace UnityEngine
-{
     public static class Application
     {
         /// <summary>Host: true once the game has asked to quit; the host ends its loop.</summary>
