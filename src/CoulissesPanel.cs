@@ -43,7 +43,7 @@ namespace ColoredCrossroads
         private IDictionary _dummyCoulissesConf;
         /// <summary>
         /// Step counter shared by both scroll animations. It is reset to 0 when a scroll finishes,
-        /// so two scrolls running at once would corrupt it.
+        /// so OnMessage ignores an arrow click while a scroll runs.
         /// </summary>
         private int _animationIndex = 0;
 
@@ -270,8 +270,8 @@ namespace ColoredCrossroads
         }
 
         /// <summary>
-        /// Nothing stops this from overlapping an _MoveUp that is still running, since the tab
-        /// toggles on Ejected and that only changes when a move ends.
+        /// The tab toggles on Ejected, which only changes when a move ends, so OnMessage ignores a
+        /// tab click while either move runs.
         /// </summary>
         public void ReEject()
         {
@@ -378,8 +378,8 @@ namespace ColoredCrossroads
             newPosition += new Vector3(-0.2f*_animationIndex, 0f, 0f);
             _coulissesContainerTransform.position = newPosition;
 
-            // The arrows are rechecked only after the whole shift, so mid-scroll clicks are not
-            // blocked here.
+            // The arrows are rechecked only after the whole shift; mid-scroll clicks are ignored in
+            // OnMessage.
             if(_animationIndex > 9)
             {
                 this.CancelInvoke("_AnimationStepMoveLeft");
@@ -452,12 +452,16 @@ namespace ColoredCrossroads
                     break;
 
                 case "arrow-click":
+                    if(IsInvoking("_AnimationStepMoveLeft") || IsInvoking("_AnimationStepMoveRight"))
+                        break;
                     if(messageCommand == "LEFT")
                         OnClickArrowLeft();
                     else if(messageCommand == "RIGHT")
                         OnClickArrowRight();
                     break;
                 case "CoulissePanel-tab-click":
+                    if(IsInvoking("_MoveUp") || IsInvoking("_MoveDown"))
+                        break;
                     if(this.Ejected)
                         ReEject();
                     else

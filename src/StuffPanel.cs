@@ -438,7 +438,11 @@ namespace ColoredCrossroads
             if(messageName == "StuffPanel-tab-click")
             {
                 // A tab click toggles: out when hidden, back in when shown; _ejected changes only
-                // when a slide ends.
+                // when a slide ends, so a click while the tray slides is ignored.
+                if(IsInvoking("_MoveUp") || IsInvoking("_MoveDown"))
+                {
+                    return;
+                }
                 if(_ejected)
                 {
                     ReEject();

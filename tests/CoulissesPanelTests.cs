@@ -9,10 +9,16 @@ namespace Tests
     /// <summary>The coulisses panel of the default board (Zoo, level 3), opened by its tab as a player would.</summary>
     public class CoulissesPanelTests
     {
-        /// <summary>Starts scene "Main", clicks the tab and waits until the panel is out and the pieces stopped shaking.</summary>
-        CoulissesPanel Open()
+        /// <summary>Starts scene "Main", clicks the tab and waits until the panel is out and the pieces stopped shaking;
+        /// the level's row of pieces twice over when asked (three screens long).</summary>
+        CoulissesPanel Open(bool pieceRowTwice = false)
         {
             var panel = Play.Get<CoulissesPanel>(Play.StartMain(), "_coulissesPanel");
+            if (pieceRowTwice)
+            {
+                var pieces = (List<object>)Play.Get<IDictionary<string, object>>(panel, "_dummyCoulissesConf")["children"];
+                pieces.AddRange(pieces.ToList());
+            }
             Play.Click(Play.Get<CoulissesPanelTab>(panel, "_tab").transform.position);
             Play.Wait(1.5f);
             return panel;
@@ -160,6 +166,25 @@ namespace Tests
             Assert.Equal(-5.3f, row[0].LeftBorderCoordinate, 3);
             Assert.True(left.Enabled);
             Assert.False(right.Enabled);
+            Play.AssertNoExceptions();
+        }
+
+        [Fact]
+        public void AnArrowClickWhileTheRowScrollsIsIgnored()
+        {
+            var panel = Open(pieceRowTwice: true);
+            var row = Play.Get<List<DummyGeneralCoulisseHandler>>(panel, "_coulisses");
+            var left = Play.Get<ArrowHandler>(panel, "_arrowLeft");
+            var right = Play.Get<ArrowHandler>(panel, "_arrowRight");
+            Play.Click(At(left));
+            Play.Wait(1f);
+            Assert.True(left.Enabled && right.Enabled);
+
+            Play.Click(At(left));
+            Play.Wait(0.2f);
+            Play.Click(At(right));
+            Play.Wait(1f);
+            Assert.Equal(-27.3f, row[0].LeftBorderCoordinate, 3);
             Play.AssertNoExceptions();
         }
     }

@@ -34,8 +34,11 @@ namespace Tests
         public void TheTabSlidesOutTheRulesDummiesThatPlaceAndTakeBackHelpers()
         {
             Play.StartMain(1, PlayRules.E);
+            Play.Click(Find<StuffPanelTab>().transform.position);
+            Play.Wait(0.15f);
             ClickTab();
             Assert.True(Panel.Ejected);
+            Assert.Single(Object.FindObjectsOfType<OwlHome_Dummy>());
             Assert.True(Find<OwlHome_Dummy>() && Find<HomeHill_Dummy>());
             var dummy = Find<Dovecote_Dummy>();
             Vector2 home = dummy.transform.position, spot = new Vector2(1f, -2f);

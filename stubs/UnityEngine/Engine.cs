@@ -186,6 +186,9 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour target, string method) =>
             _invokes.RemoveAll(i => ReferenceEquals(i.Target, target) && (method == null || i.Method == method));
 
+        internal static bool IsInvoking(MonoBehaviour target, string method) =>
+            _invokes.Any(i => ReferenceEquals(i.Target, target) && i.Method == method);
+
         static void RunInvokes()
         {
             var due = _invokes.Where(i => i.Due <= Time.time + 1e-5f).OrderBy(i => i.Due).ToList();

@@ -154,5 +154,7 @@ namespace UnityEngine
         public void CancelInvoke() => Engine.CancelInvokes(this, null);
 
         public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
+
+        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
     }
 }
