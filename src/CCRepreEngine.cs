@@ -482,7 +482,7 @@ namespace ColoredCrossroads {
 				}else{
 					// jest zjazd
 					if(nodeB.GetBridgeType == BridgeTypeE.Vertical && dist >= 0.5f){
-						// Here, and in the branch below, dist is mirrored to 1 - dist for the
+						// Here, or else in the branch below, dist is mirrored to 1 - dist for the
 						// downhill case. Later checks in this block see the changed value.
 						dist = (1 - dist);
 						var u = (dist - 0.65f) * 1.25f;
@@ -490,7 +490,7 @@ namespace ColoredCrossroads {
 						newXY.x = newXY.x - delta;
 						bridgeSettings["TmpHotSpotY"] = nodeB.y - 0.7f;
 					}
-					if(nodeA.GetBridgeType == BridgeTypeE.Vertical && dist <= 0.5f){
+					else if(nodeA.GetBridgeType == BridgeTypeE.Vertical && dist <= 0.5f){
 						dist = (1 - dist);
 						float delta = (dist - 0.5f) *  0.6f;
 						newXY.x = newXY.x - delta;

@@ -180,8 +180,8 @@ namespace ColoredCrossroads
             float distance = 0.33f;
 
             // One step per 0.33 units, rounded: a distance of 3.3 gives 10 steps of 0.1 s. A
-            // distance under 0.165 rounds to 0 steps and divides by zero.
-            _stepsOfFlying = Mathf.RoundToInt(Vector2.Distance(startPosition, endPosition) / distance);
+            // shorter flight than 0.165 still takes one step.
+            _stepsOfFlying = Mathf.Max(1, Mathf.RoundToInt(Vector2.Distance(startPosition, endPosition) / distance));
 
             _vectorOfMove = (endPosition - startPosition) / _stepsOfFlying;
 

@@ -92,8 +92,8 @@ namespace ColoredCrossroads
         /// </summary>
         void _AnimationStepForFairytale()
         {
-            // The float Range excludes the max, so the cast stays within 0..Length-1.
-            int index = (int)UnityEngine.Random.Range(0f, _framesOfAnimation.Length);
+            // The int Range excludes the max, so the index stays within 0..Length-1.
+            int index = UnityEngine.Random.Range(0, _framesOfAnimation.Length);
             SetSprite(_framesOfAnimation[index]);
             // Subtracts the 0.3 s repeat interval, so the frames keep changing for as long as the
             // sound plays and then return to frame 0.

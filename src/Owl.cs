@@ -132,9 +132,9 @@ namespace ColoredCrossroads
             owlPortPosition.y += _LANDINGzPOSITION;
             var thisPos2 = new Vector2(_positionContainer.position.x, _positionContainer.position.y);
             var distance = Vector2.Distance(owlPortPosition, thisPos2);
-            // One step per 0.2 units; a distance of 1.0 gives 5 steps of 0.2. Under 0.2 gives zero
-            // steps and a division by zero.
-            int amount = (int)(distance / 0.2f);
+            // One step per 0.2 units; a distance of 1.0 gives 5 steps of 0.2. Under 0.2 still
+            // takes one step.
+            int amount = Mathf.Max(1, (int)(distance / 0.2f));
             _vectorOfMove = (owlPortPosition - thisPos2) / amount;
             
             SoundManager.instance.playLoopingSound(_audioFly, "fly", 2, 1);
@@ -157,7 +157,7 @@ namespace ColoredCrossroads
             pos.y += _LANDINGzPOSITION;
             var thisPos2 = new Vector2(_positionContainer.position.x, _positionContainer.position.y);
             var distance = Vector2.Distance(pos, thisPos2);
-            var amount = (int)(distance / 0.2f);
+            var amount = Mathf.Max(1, (int)(distance / 0.2f));
             _vectorOfMove = (pos - thisPos2) / amount;
 
             SoundManager.instance.playLoopingSound(_audioFly, "fly", 2, 1);

@@ -408,8 +408,7 @@ namespace ColoredCrossroads
 		}
 
 		/// <summary>
-		/// This variant has no existing-bubble check, so calling it while a bubble is shown
-		/// replaces the reference and leaves the old bubble object in the scene.
+		/// A bubble already shown is replaced by the new one.
 		/// </summary>
 		public void SitdownAndCreateBubbleWith(string spriteCommandName, string worldName)
 		{
@@ -418,6 +417,7 @@ namespace ColoredCrossroads
 			_animator.SetTrigger("SitDown");
 			_animator.SetFloat("SitDownMode", (float)0);
 
+			DestroyBubble();
 
             var bubbleName = transform.position.y > 2.85f ? "Smaller" : "Default";
 			var spriteBubble = Resources.Load<GameObject>("Textures/ColoredCrossroads/Thomas/_bubble/" + bubbleName);

@@ -99,8 +99,11 @@ namespace ColoredCrossroads
             Sprite spriteLevel = Resources.Load<Sprite>("Textures/ColoredCrossroads/" + _worldType.ToString() + "/Level/" + _indexOfLevel.ToString() + "/field-with-coulisses");
             _backgroundUp.SetSprite(spriteLevel);
             _backgroundUp.gameObject.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-            // Starting another fade before one ends would stack repeating calls on the shared
-            // _visibilityIndex and speed it up.
+            // A fade still running (the opening one too) is stopped first, as they share
+            // _visibilityIndex; the lower layer is then shown whole.
+            CancelInvoke();
+            _visibilityIndex = 0;
+            _backgroundDown.gameObject.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
             InvokeRepeating("VisibleBackgroundStep", 0, 0.05f);
         }
 
