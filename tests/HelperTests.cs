@@ -36,6 +36,7 @@ namespace Tests
             Play.StartMain(1, PlayRules.E);
             Play.Click(Find<StuffPanelTab>().transform.position);
             Play.Wait(0.15f);
+            // The second click comes while the tray still slides out, and is ignored.
             ClickTab();
             Assert.True(Panel.Ejected);
             Assert.Single(Object.FindObjectsOfType<OwlHome_Dummy>());
