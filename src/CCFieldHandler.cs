@@ -595,8 +595,8 @@ namespace ColoredCrossroads{
 
             _routePanel.AddCommand(_repreEngine.GetPrefixCoulisseName(_gameRuleEngine.StartNodeName));
 
-            var name1 = _repreEngine.GetPrefixCoulisseName(((GameRuleEngineB)_gameRuleEngine).DestinationNodeName);
-            _routePanel.AddDestinationCommand(name1);
+            var destinationCommandName = _repreEngine.GetPrefixCoulisseName(((GameRuleEngineB)_gameRuleEngine).DestinationNodeName);
+            _routePanel.AddDestinationCommand(destinationCommandName);
 
             _routePanel[0].Select = true;
 
@@ -657,8 +657,8 @@ namespace ColoredCrossroads{
             _routePanel.AddCommand(_repreEngine.GetPrefixCoulisseName(_gameRuleEngine.StartNodeName));
             _routePanel[0].Select = true;
 
-            var name1 = _repreEngine.GetPrefixCoulisseName(((GameRuleEngineE)_gameRuleEngine).DestinationNodeName);
-            _routePanel.AddDestinationCommand(name1);
+            var destinationCommandName = _repreEngine.GetPrefixCoulisseName(((GameRuleEngineE)_gameRuleEngine).DestinationNodeName);
+            _routePanel.AddDestinationCommand(destinationCommandName);
 
             SetThomasSitDown();
 
@@ -705,11 +705,11 @@ namespace ColoredCrossroads{
             // Thomas's "hohooo" line plus one second. Otherwise the next round is built as usual.
             if (_repreEngine.AreAllDestinationsNodesOccupied())
             {
-                float delay1 = _thomas.StartTalking("hohooo");
+                float delay = _thomas.StartTalking("hohooo");
                 foreach (var dummyCoulisse in GetComponentsInChildren<DummyDestinationCoulisse>())
                     dummyCoulisse.StartBlick();
 
-                Invoke("ResetAllDummyDestCoulissesFRules", delay1 + 1.0f);
+                Invoke("ResetAllDummyDestCoulissesFRules", delay + 1.0f);
             }
             else
             {
@@ -732,9 +732,9 @@ namespace ColoredCrossroads{
             }
         }
 
-        public void WalkToNode(string endNodeName, int _timeTick)
+        public void WalkToNode(string endNodeName, int timeTick)
         {
-            var dict = _repreEngine.GetSettingsForWalk(endNodeName, _timeTick, _thomas.WalkReverse);
+            var dict = _repreEngine.GetSettingsForWalk(endNodeName, timeTick, _thomas.WalkReverse);
 
             _thomas.setStateFromDict(dict);
 
@@ -1394,30 +1394,30 @@ namespace ColoredCrossroads{
                     }
                     else if (_gameState == GameState.OnIdle)
                     {
-                        var destNode1 = _repreEngine.getNodeByName(_repreEngine.ActualNodeName);
+                        var actualNode = _repreEngine.getNodeByName(_repreEngine.ActualNodeName);
                         // Rule F needs a coulisse on the start node. The route's first symbol must
                         // also match that coulisse's prefix, otherwise Thomas refuses and sits
                         // down again.
-                        if (((DestinationNode)destNode1).DummyCoulisse == null)
+                        if (((DestinationNode)actualNode).DummyCoulisse == null)
                         {
                             var delay = _thomas.StartTalking("where-is-start");
                             Invoke("SetThomasSitDown", delay + 0.3f);
                             return;
                         }
 
-                        var destNode = ((DestinationNode)destNode1);
+                        var destNode = ((DestinationNode)actualNode);
                         if (destNode.namePrefixCoulisse != _routePanel[0].SymbolName)
                         {
-                            var delayAndText = _thomas.StartTalking("who-lives-here");
-                            Invoke("SetThomasSitDown", delayAndText + 0.3f);
+                            var delay = _thomas.StartTalking("who-lives-here");
+                            Invoke("SetThomasSitDown", delay + 0.3f);
                             return;
                         }
 
-                        var destNode2 = (DestinationNode)_repreEngine.getNodeByName(_gameRuleEngine.StartNodeName);
+                        var startNode = (DestinationNode)_repreEngine.getNodeByName(_gameRuleEngine.StartNodeName);
 
-                        if (destNode2.DummyCoulisse)
+                        if (startNode.DummyCoulisse)
                         {
-                            destNode2.DummyCoulisse.Dragable = false;
+                            startNode.DummyCoulisse.Dragable = false;
                         }
 
                        // While the plan runs, only coulisses that can still be dragged are frozen.
@@ -2085,11 +2085,11 @@ namespace ColoredCrossroads{
                     GlobalData.instance.SetItem<PlayRules>("map-rule", playRule);
 
                     // do Global Data zapisat hodnotu enum PlayRule do caravan ako je v menu
-                    var id = new Dictionary<string, object>();
+                    var caravanDict = new Dictionary<string, object>();
                     // The new rule is also stored under "caravan" so that the caravan starts with
                     // it after the scene reloads.
-                    id["map-rule"] = playRule;
-                    GlobalData.instance.SetItem<IDictionary>("caravan", id );
+                    caravanDict["map-rule"] = playRule;
+                    GlobalData.instance.SetItem<IDictionary>("caravan", caravanDict );
 
                     break;
 

@@ -11,8 +11,8 @@ namespace ColoredCrossroads {
 			base.Initialize(configurationDict);
 			// Only a config tag of "destination" changes the Unity tag; any other value, or none,
 			// keeps the tag already set.
-			var name = configurationDict.GetOrDefault<string>("tag", null);
-			if (name == "destination")
+			var configTag = configurationDict.GetOrDefault<string>("tag", null);
+			if (configTag == "destination")
 				tag = "DestinationCoulisse"; 
 		}
 	}

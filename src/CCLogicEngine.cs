@@ -49,8 +49,8 @@ namespace ColoredCrossroads {
 			}
 		}
 		public void PrintAllEdges(){
-			foreach(var node in _edges){
-				Debug.LogFormat("A: {0} - B: {1}", node.A, node.B);
+			foreach(var edge in _edges){
+				Debug.LogFormat("A: {0} - B: {1}", edge.A, edge.B);
 			}
 		}
 

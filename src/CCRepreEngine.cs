@@ -570,15 +570,15 @@ namespace ColoredCrossroads {
 			// checking direction
 			if(timeTickMod == 0){
 				_actualNodeName = nodeTmp.name;
-				var nut = _GetDirection(Vector2.up, nextNodeTmp.XY - nodeTmp.XY);
+				var heading = _GetDirection(Vector2.up, nextNodeTmp.XY - nodeTmp.XY);
 
-				if(nut < 55 | nut >= 315)
+				if(heading < 55 | heading >= 315)
 					returnSettings["Direction"] = (backwards == false) ? Directions.Forward : Directions.Backward;
-				else if(nut < 125)
+				else if(heading < 125)
 					returnSettings["Direction"] = (backwards == false) ? Directions.Right : Directions.Left;
-				else if(nut < 230)
+				else if(heading < 230)
 					returnSettings["Direction"] = (backwards == false) ? Directions.Backward : Directions.Forward;
-				else if(nut < 315)
+				else if(heading < 315)
 					returnSettings["Direction"] = (backwards == false) ? Directions.Left : Directions.Right; 
 			}
 
@@ -604,8 +604,8 @@ namespace ColoredCrossroads {
 			// on the way back are buried, from the computed index onward.
 			var nextTimeTick = (_actualRoad.Count)*CCRepreEngine.INTERVAL;
 			var distance = nextTimeTick - _actualTimeTick - CCRepreEngine.INTERVAL;
-			var indexNode2 = (distance/CCRepreEngine.INTERVAL) + 1;
-			for(int i = indexNode2; i < _actualRoad.Count; ++i){
+			var buryFromIndex = (distance/CCRepreEngine.INTERVAL) + 1;
+			for(int i = buryFromIndex; i < _actualRoad.Count; ++i){
 				if(_actualRoad[i] is InsideNode && (_actualRoad[i] as InsideNode).moleHill != null){
 					(_actualRoad[i] as InsideNode).moleHill.ToBury();
 					(_actualRoad[i] as InsideNode).moleHill = null;
@@ -653,9 +653,9 @@ namespace ColoredCrossroads {
 			return false;
 		}
 		public bool IsNextGetoffFootbridge(){
-			var nextNode = getNodeByName(this.ActualNodeName);
-			if(nextNode is InsideNode && _actualTimeTick % 12 == 5){ 
-				if((nextNode as InsideNode).footBridgeName != null){
+			var actualNode = getNodeByName(this.ActualNodeName);
+			if(actualNode is InsideNode && _actualTimeTick % 12 == 5){ 
+				if((actualNode as InsideNode).footBridgeName != null){
 					return true;
 				}
 			}

@@ -261,10 +261,10 @@ namespace ColoredCrossroads
 
         private void CreateOwlHome()
         {
-            string srcHomeHill = "Textures/" + "ColoredCrossroads/" + "Owl/OwlHome";
+            string srcOwlHome = "Textures/" + "ColoredCrossroads/" + "Owl/OwlHome";
 
-            GameObject homeHillObject = GameObject.Instantiate((GameObject)Resources.Load(srcHomeHill));
-            _owlHome = homeHillObject.GetComponent<OwlHome>();
+            GameObject owlHomeObject = GameObject.Instantiate((GameObject)Resources.Load(srcOwlHome));
+            _owlHome = owlHomeObject.GetComponent<OwlHome>();
 
             _owlHome.Initialize(_owlHomeDummy.transform.position);
 
@@ -278,9 +278,9 @@ namespace ColoredCrossroads
                  return;
             }
                 
-            string srcDummyHomeHill = "Textures/" + "ColoredCrossroads/" + "Owl/OwlHome-dummy";
+            string srcDummyOwlHome = "Textures/" + "ColoredCrossroads/" + "Owl/OwlHome-dummy";
 
-            GameObject homeDummyObject = GameObject.Instantiate((GameObject)Resources.Load(srcDummyHomeHill));
+            GameObject homeDummyObject = GameObject.Instantiate((GameObject)Resources.Load(srcDummyOwlHome));
             _owlHomeDummy = homeDummyObject.GetComponent<OwlHome_Dummy>();
             _owlHomeDummy.SetParent(transform);
             _owlHomeDummy.Initialize();

@@ -8,7 +8,7 @@ namespace ColoredCrossroads
     /// </summary>
     public class Timer
     {
-        private int _interval;
+        private int _ticksPerSecond;
         private int _currentTime;
         private float _floatTime;
 
@@ -16,7 +16,7 @@ namespace ColoredCrossroads
         {
             _currentTime = 0;
             _floatTime = 0;
-            _interval = 6;
+            _ticksPerSecond = 6;
         }
 
         public int TicksPerSecond
@@ -27,7 +27,7 @@ namespace ColoredCrossroads
                 // the new rate.
                 _currentTime = 0;
                 _floatTime = 0;
-                _interval = value;
+                _ticksPerSecond = value;
             }
         }
 
@@ -39,7 +39,7 @@ namespace ColoredCrossroads
         public bool Tick(float deltaTime)
         {
             _floatTime += deltaTime;
-            if ((int)Math.Truncate(_floatTime * _interval) != _currentTime)
+            if ((int)Math.Truncate(_floatTime * _ticksPerSecond) != _currentTime)
             {
                 _currentTime++;
                 return true;
