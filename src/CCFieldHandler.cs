@@ -1579,9 +1579,9 @@ namespace ColoredCrossroads{
                 if (_createCoulisseSound == null) _createCoulisseSound = Resources.Load<AudioClip>("Sounds/ColoredCrossroads/Coulisse/drag-on-playfield");
                 SoundManager.instance.playSingleSound(_createCoulisseSound);
 
-                (newGeneralCoulisse as GeneralCoulisseHandler).ZoomInOnClick = _coulissesPanel.MagnifierPlus.IsBlink;
-                (newGeneralCoulisse as GeneralCoulisseHandler).ZoomOutOnClick = _coulissesPanel.MagnifierMinus.IsBlink;
-                (newGeneralCoulisse as GeneralCoulisseHandler).Dragable = _coulissesPanel.Lock.Locked == false &&
+                newGeneralCoulisse.ZoomInOnClick = _coulissesPanel.MagnifierPlus.IsBlink;
+                newGeneralCoulisse.ZoomOutOnClick = _coulissesPanel.MagnifierMinus.IsBlink;
+                newGeneralCoulisse.Dragable = _coulissesPanel.Lock.Locked == false &&
                                                                            _coulissesPanel.MagnifierPlus.IsBlink == false &&
                                                                            _coulissesPanel.MagnifierMinus.IsBlink == false;
             }
@@ -1634,8 +1634,7 @@ namespace ColoredCrossroads{
                     }
 
                     var ellipse =  UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Textures/ColoredCrossroads/Ellipse/prefab")).GetComponent<Transform>();
-                    var v3 = new Vector3(destNode.middleRouteXY.x, destNode.middleRouteXY.y, 10);
-                    ellipse.position = v3;
+                    ellipse.position = new Vector3(destNode.middleRouteXY.x, destNode.middleRouteXY.y, 10);
 
                     SoundManager.instance.playSingleSound(_addCoulisseAtNodeSound);
 

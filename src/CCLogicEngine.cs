@@ -19,12 +19,12 @@ namespace ColoredCrossroads {
 		public void Initialize(System.Collections.IDictionary configurationDict) {
 
 			_destinations = new List<string>();
-			foreach(var node in (IList)configurationDict.GetOrNull<IList>("destinations-nodes")){
+			foreach(var node in configurationDict.GetOrNull<IList>("destinations-nodes")){
 				_destinations.Add(((System.Collections.IDictionary)node).GetOrThrow<string>("name"));
 			}
 
 			_crossroads = new List<string>();
-			foreach(var node in (IList)configurationDict.GetOrNull<IList>("crossroads-nodes")){
+			foreach(var node in configurationDict.GetOrNull<IList>("crossroads-nodes")){
 				_crossroads.Add(((IDictionary)node).GetOrThrow<string>("name"));
 			}
 
@@ -33,7 +33,7 @@ namespace ColoredCrossroads {
 			_allCrossDestNodes.AddRange(_crossroads);
 
 			_edges = new List<Edge>();
-			foreach(IList road in (IList)configurationDict.GetOrNull<IList>("roads")){
+			foreach(IList road in configurationDict.GetOrNull<IList>("roads")){
 				Edge e;
 				// Only the first and last names of a road become an edge; the inside nodes between
 				// them are ignored by route finding.

@@ -112,19 +112,19 @@ namespace ColoredCrossroads {
 
 		public void Initialize(System.Collections.IDictionary configurationDict){
 			_destinations = new List<DestinationNode>();
-			foreach(IDictionary node in (IList)configurationDict.GetOrNull<IList>("destinations-nodes")){
+			foreach(IDictionary node in configurationDict.GetOrNull<IList>("destinations-nodes")){
 				var destNode = new DestinationNode(node);
 				_destinations.Add(destNode);
 			}
 
 			_crossroads = new List<CrossroadNode>();
-			foreach(IDictionary node in (IList)configurationDict.GetOrNull<IList>("crossroads-nodes")){
+			foreach(IDictionary node in configurationDict.GetOrNull<IList>("crossroads-nodes")){
 				var crossNode = new CrossroadNode(node);
 				_crossroads.Add(crossNode);
 			}
 
 			_insideNodes = new List<InsideNode>();
-			foreach(IDictionary node in (IList)configurationDict.GetOrNull<IList>("insides-nodes")){
+			foreach(IDictionary node in configurationDict.GetOrNull<IList>("insides-nodes")){
 				var insideNode = new InsideNode(node);
 				_insideNodes.Add(insideNode);
 			}
@@ -139,14 +139,14 @@ namespace ColoredCrossroads {
 				_allNodes.Add(node);
 
 			_roads = new List<Road>();
-			foreach(IList road in (IList)configurationDict.GetOrNull<IList>("roads")){
+			foreach(IList road in configurationDict.GetOrNull<IList>("roads")){
 				Road r;
 				// Roads must list their endpoint names first and last; each name resolves to a
 				// node object, or to null when it is unknown.
 				r.A = getNodeByName((string)road[0]);
 				r.B = getNodeByName((string)road[road.Count - 1]);
 				r.nodeList = new List<Node>();
-				foreach(string name in (IList)road){
+				foreach(string name in road){
 					r.nodeList.Add(getNodeByName(name));
 				}
 				_roads.Add(r);
@@ -307,10 +307,10 @@ namespace ColoredCrossroads {
 		public string GetPrefixCoulisseName(string NodeName){
 			foreach(var node in _destinations)
 				if(node.name.Equals(NodeName))
-					return (node as DestinationNode).namePrefixCoulisse;
+					return node.namePrefixCoulisse;
 			foreach(var node in _crossroads)
 				if(node.name.Equals(NodeName))
-					return (node as CrossroadNode).namePrefixCoulisse;
+					return node.namePrefixCoulisse;
 			return null;
 		}
 
@@ -368,11 +368,11 @@ namespace ColoredCrossroads {
 		public List<string> GetAllNodesWithPrefixName(string prefixName){
 			var ret = new List<string>();
 			foreach(var node in _destinations){
-				if((node as DestinationNode).namePrefixCoulisse == prefixName)
+				if(node.namePrefixCoulisse == prefixName)
 					ret.Add(node.name);
 			}
 			foreach(var node in _crossroads){
-				if((node as CrossroadNode).namePrefixCoulisse == prefixName)
+				if(node.namePrefixCoulisse == prefixName)
 					ret.Add(node.name);
 			}
 			return ret;
@@ -583,8 +583,8 @@ namespace ColoredCrossroads {
 			}
 
 
-			var dist = (timeTickMod == 0) ? 0 : timeTickMod / 12.0f;
-			var bridgeSettings = GetCoordsBetweenNodes(nodeTmp, nextNodeTmp, (float)dist);
+			var dist = (timeTickMod == 0) ? 0 : timeTickMod / (float)CCRepreEngine.INTERVAL;
+			var bridgeSettings = GetCoordsBetweenNodes(nodeTmp, nextNodeTmp, dist);
 			returnSettings["X"] = bridgeSettings["X"];
 			returnSettings["Y"] = bridgeSettings["Y"];
 			if(bridgeSettings.Contains("Scale"))
@@ -634,7 +634,7 @@ namespace ColoredCrossroads {
 		public bool IsNextContainMoleHill(){
 			var nextNode = getNodeByName(NextNodeName);
 			// A molehill only blocks once more than 3 ticks of the 12-tick segment have passed.
-			if(nextNode is InsideNode && _actualTimeTick % 12 > 3){
+			if(nextNode is InsideNode && _actualTimeTick % CCRepreEngine.INTERVAL > 3){
 				if((nextNode as InsideNode).moleHill != null){
 					return true;
 				}
@@ -645,7 +645,7 @@ namespace ColoredCrossroads {
 		public bool IsNextContainFootbridge(){
 			var nextNode = getNodeByName(NextNodeName);
 			// Footbridge boarding and leaving are signalled only at tick 5 of a segment.
-			if(nextNode is InsideNode && _actualTimeTick % 12 == 5){
+			if(nextNode is InsideNode && _actualTimeTick % CCRepreEngine.INTERVAL == 5){
 				if((nextNode as InsideNode).footBridgeName != null){
 					return true;
 				}
@@ -654,7 +654,7 @@ namespace ColoredCrossroads {
 		}
 		public bool IsNextGetoffFootbridge(){
 			var actualNode = getNodeByName(this.ActualNodeName);
-			if(actualNode is InsideNode && _actualTimeTick % 12 == 5){ 
+			if(actualNode is InsideNode && _actualTimeTick % CCRepreEngine.INTERVAL == 5){ 
 				if((actualNode as InsideNode).footBridgeName != null){
 					return true;
 				}

@@ -61,15 +61,15 @@ namespace ColoredCrossroads
             {
 		        // Each name must have a prefab under Destination/<name>/prefab, or Instantiate
 		        // gets null.
-		        MonoHandler newCoulisse = Object.Instantiate(Resources.Load<GameObject>("Textures/ColoredCrossroads/"+_worldName+"/Coulisses/Destination/"+coulisseName+"/prefab")).AddComponent<DummyDestinationCoulisse>();
+		        DummyDestinationCoulisse newCoulisse = Object.Instantiate(Resources.Load<GameObject>("Textures/ColoredCrossroads/"+_worldName+"/Coulisses/Destination/"+coulisseName+"/prefab")).AddComponent<DummyDestinationCoulisse>();
 		        newCoulisse.Initialize(new Dictionary<string, object>());
                 newCoulisse.SetParent(this.transform);
-                (newCoulisse as DummyDestinationCoulisse).SetPrefabFolderForPrimary("Textures/ColoredCrossroads/"+_worldName+"/Coulisses/Destination/"+coulisseName);
-				(newCoulisse as DummyDestinationCoulisse).SetName(coulisseName);
-			    (newCoulisse as DummyDestinationCoulisse).PrefixName = coulisseName;
-			    _coulisses.Add(newCoulisse as DummyDestinationCoulisse);
+                newCoulisse.SetPrefabFolderForPrimary("Textures/ColoredCrossroads/"+_worldName+"/Coulisses/Destination/"+coulisseName);
+				newCoulisse.SetName(coulisseName);
+			    newCoulisse.PrefixName = coulisseName;
+			    _coulisses.Add(newCoulisse);
 			    // These heights are summed before any scaling is applied.
-			    coulissesHeight += (newCoulisse as DummyDestinationCoulisse).Height;
+			    coulissesHeight += newCoulisse.Height;
             }
 
             // вычисляем нужный масштаб, чтобы все 7 великолепных умещались впритык
