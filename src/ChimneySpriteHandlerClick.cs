@@ -15,11 +15,11 @@ namespace ColoredCrossroads {
 				GetComponentInChildren<Animator> ().SetTrigger ("makeSmoke");
 				AudioClip audioClip = Resources.Load<AudioClip> ("Sounds/Caravan/smoke");
 				SoundManager.instance.playSingleSound (audioClip);
-				GameObject makeSmoke = UnityEngine.Object.Instantiate (Resources.Load<GameObject> ("Textures/Caravan/Smoke/smoke-with-menu"));
-				makeSmoke.transform.parent = transform;
+				GameObject smoke = UnityEngine.Object.Instantiate (Resources.Load<GameObject> ("Textures/Caravan/Smoke/smoke-with-menu"));
+				smoke.transform.parent = transform;
 				// The smoke is placed 0.6 units above the chimney and parented to it, so it moves
 				// with the caravan.
-				makeSmoke.transform.position = transform.position + new Vector3 (0, 0.6f, 0);
+				smoke.transform.position = transform.position + new Vector3 (0, 0.6f, 0);
 			}
 		}
 

@@ -177,11 +177,11 @@ namespace ColoredCrossroads
 
             SoundManager.instance.playLoopingSound(_flyAudio, "pigeonsFly", 2);
 
-            float distance = 0.33f;
+            float stepLength = 0.33f;
 
             // One step per 0.33 units, rounded: a distance of 3.3 gives 10 steps of 0.1 s. A
             // shorter flight than 0.165 still takes one step.
-            _stepsOfFlying = Mathf.Max(1, Mathf.RoundToInt(Vector2.Distance(startPosition, endPosition) / distance));
+            _stepsOfFlying = Mathf.Max(1, Mathf.RoundToInt(Vector2.Distance(startPosition, endPosition) / stepLength));
 
             _vectorOfMove = (endPosition - startPosition) / _stepsOfFlying;
 

@@ -48,11 +48,11 @@ namespace ColoredCrossroads
             _backgroundUp.SetName("BackgroundTEMPHandler");
             _backgroundUp.SetParent(transform);
 
-            var dUpd = _backgroundDown.transform.position;
+            var downPosition = _backgroundDown.transform.position;
             // Pushes the lower background further back so the fading one stays in front despite
             // equal sorting order.
-            dUpd.z += 0.1f;
-            _backgroundDown.transform.position = dUpd;
+            downPosition.z += 0.1f;
+            _backgroundDown.transform.position = downPosition;
         }
 
         private Sprite GetIndexSprite(int indexOfLevel)

@@ -40,7 +40,7 @@ namespace Common.Messages {
     /// Nothing guards against duplicates, so a receiver registered twice gets each message twice,
     /// and there is no way to unregister.
     /// </summary>
-    public void RegisterMessageReciever(string messageName, IMessageReciever IMessageReciever) {
+    public void RegisterMessageReciever(string messageName, IMessageReciever messageReciever) {
       List<IMessageReciever> list = _messageRecieverListDict.GetOrNull(messageName);
       if (list == null) {
         list = new List<IMessageReciever>();
@@ -48,7 +48,7 @@ namespace Common.Messages {
         _messageRecieverListDict[messageName] = list;
       }
 
-      list.Add(IMessageReciever);
+      list.Add(messageReciever);
 
 
     }
