@@ -47,7 +47,7 @@ namespace ColoredCrossroads
 
         private void _UpdateCollider()
         {
-            var collider = transform.GetComponent<BoxCollider2D>() as BoxCollider2D;
+            var collider = transform.GetComponent<BoxCollider2D>();
             if (collider != null)
             {
                 // Removing and re-adding the BoxCollider2D makes Unity refit it to the current
@@ -329,7 +329,7 @@ namespace ColoredCrossroads
             // Near the top of the screen the smaller bubble is used so it stays visible.
             var bubbleName = transform.position.y > 3.1f ? "Smaller" : "Default";
             var spriteBubble = Resources.Load<GameObject>("Textures/ColoredCrossroads/Thomas/_bubble/" + bubbleName);
-            _bubble = (Instantiate(spriteBubble) as GameObject).GetComponent<MonoSpriteHandler>();
+            _bubble = Instantiate(spriteBubble).GetComponent<MonoSpriteHandler>();
             _bubble.SetName("Bubble");
             _bubble.SetParent(transform);
             // The bubble is mirrored toward screen centre: on the right half (x > 0) it flips and
@@ -384,7 +384,7 @@ namespace ColoredCrossroads
 			if (_bubble) return;
 			var bubbleName = transform.position.y > 3.3f ? "Smaller" : "Default";
 			var spriteBubble = Resources.Load<GameObject>("Textures/ColoredCrossroads/Thomas/_bubble/" + bubbleName);
-			_bubble = (Instantiate(spriteBubble) as GameObject).GetComponent<MonoSpriteHandler>();
+			_bubble = Instantiate(spriteBubble).GetComponent<MonoSpriteHandler>();
 			_bubble.SetName("Bubble");
 			_bubble.SetParent(transform);			
 			_bubble.SortingLayer = "Panel";
@@ -421,7 +421,7 @@ namespace ColoredCrossroads
 
             var bubbleName = transform.position.y > 2.85f ? "Smaller" : "Default";
 			var spriteBubble = Resources.Load<GameObject>("Textures/ColoredCrossroads/Thomas/_bubble/" + bubbleName);
-			_bubble = (Instantiate(spriteBubble) as GameObject).GetComponent<MonoSpriteHandler>();
+			_bubble = Instantiate(spriteBubble).GetComponent<MonoSpriteHandler>();
 			_bubble.SetName("Bubble");
 			_bubble.SetParent(transform);						
 			_bubble.transform.localPosition = new Vector3(-0.1f, 0.75f, 0);

@@ -12,8 +12,7 @@ namespace ColoredCrossroads
 		/// </summary>
 		public void GetTransparentAndDestroy()
 		{
-			var anim = GetComponent<Animator>() as Animator;
-			anim.SetBool("goTransparent",true);
+			GetComponent<Animator>().SetBool("goTransparent",true);
 		}
 		
         void IUserInputConsumer.OnClickDown()

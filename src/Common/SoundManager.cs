@@ -78,10 +78,10 @@ namespace Common {
 
 
     //looping sounds should have a priority of 2 or higher to make sure they don't conflict with non-looping sounds
-    public void playLoopingSound(AudioClip clip, string soundID, int priority = 2, float volume = 1.0f) {
+    public void playLoopingSound(AudioClip clip, string soundID, int priority = LOOP_BASE_PRIORITY, float volume = 1.0f) {
       // Priorities 0 and 1 are kept for the one-shot and music sources, and Unity's AudioSource
       // priority tops out at 255.
-      if (priority < 2 || priority > 255) {
+      if (priority < LOOP_BASE_PRIORITY || priority > 255) {
         throw new System.Exception("Looping Audio Source priority should be in the range 2-255");
       }
 

@@ -12,7 +12,7 @@ namespace ColoredCrossroads.Menu
         public void Awake()
         {
             SetName("Caravan");
-			_animator = transform.GetComponent<Animator>() as Animator;
+			_animator = transform.GetComponent<Animator>();
         }
 		
 		/// <summary>
