@@ -174,18 +174,18 @@ namespace ColoredCrossroads {
 		}
 
 		public IDictionary GetDestinationsCrossroadsDict(){
-			var configurationDict = new Dictionary<string, List<string>>();
-			configurationDict["destinations-coulisses"] = new List<string>();
+			var coulissesNamesDict = new Dictionary<string, List<string>>();
+			coulissesNamesDict["destinations-coulisses"] = new List<string>();
 			foreach(DestinationNode destinationNode in _destinations){
-				if(!configurationDict["destinations-coulisses"].Contains(destinationNode.namePrefixCoulisse))
-					configurationDict["destinations-coulisses"].Add(destinationNode.namePrefixCoulisse);
+				if(!coulissesNamesDict["destinations-coulisses"].Contains(destinationNode.namePrefixCoulisse))
+					coulissesNamesDict["destinations-coulisses"].Add(destinationNode.namePrefixCoulisse);
 			}
-			configurationDict["crossroads-coulisses"] = new List<string>();
+			coulissesNamesDict["crossroads-coulisses"] = new List<string>();
 			foreach(CrossroadNode crossroadNode in _crossroads){
-				if(!configurationDict["crossroads-coulisses"].Contains(crossroadNode.namePrefixCoulisse))
-					configurationDict["crossroads-coulisses"].Add(crossroadNode.namePrefixCoulisse);
+				if(!coulissesNamesDict["crossroads-coulisses"].Contains(crossroadNode.namePrefixCoulisse))
+					coulissesNamesDict["crossroads-coulisses"].Add(crossroadNode.namePrefixCoulisse);
 			}
-			return configurationDict;
+			return coulissesNamesDict;
 		}
 
 

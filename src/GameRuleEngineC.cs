@@ -66,38 +66,38 @@ namespace ColoredCrossroads
                               orderby x.count
                               select x).ToList();
 
-            var routesAndCount2 = new List<RouteAndCount>();
+            var routesForRound = new List<RouteAndCount>();
             // An empty routes sequence would throw on index 0 here.
             if (_indexOfRound < 3)
             {
-                routesAndCount2 = (from x in routesAndCount
+                routesForRound = (from x in routesAndCount
                                    where x.count == routesAndCount[0].count
                                    select x).ToList();
             }
                 
             else if (_indexOfRound < 7)
             {
-                routesAndCount2 = (from x in routesAndCount
+                routesForRound = (from x in routesAndCount
                                    where x.count > routesAndCount[0].count && x.count < routesAndCount[routesAndCount.Count - 1].count
                                    select x).ToList();
             }
             else {
-                routesAndCount2 = (from x in routesAndCount
+                routesForRound = (from x in routesAndCount
                                    where x.count == routesAndCount[routesAndCount.Count - 1].count
                                    select x).ToList();
             }
 
             // When a band is empty, any route may be picked.
-            if (routesAndCount2.Count == 0)
-                routesAndCount2 = routesAndCount;
+            if (routesForRound.Count == 0)
+                routesForRound = routesAndCount;
 
             // The int overload of Random.Range excludes the upper bound, so the index is always
             // valid.
-            var rand = Random.Range(0, routesAndCount2.Count);
+            var rand = Random.Range(0, routesForRound.Count);
 
             // The list is kept by reference, so later changes also alter the list given to
             // PickRoute.
-            _routeOfNodes = routesAndCount2[rand].route;
+            _routeOfNodes = routesForRound[rand].route;
         }
 
         public void SetQuestionmark()

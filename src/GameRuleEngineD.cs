@@ -63,33 +63,33 @@ namespace ColoredCrossroads
                               orderby x.count
                               select x).ToList();
 
-            var routesAndCount2 = new List<RouteAndCount>();
+            var routesForRound = new List<RouteAndCount>();
             if (_indexOfRound < 3)
             {
-                routesAndCount2 = (from x in routesAndCount
+                routesForRound = (from x in routesAndCount
                                    where x.count == routesAndCount[0].count
                                    select x).ToList();
             }
 
             else if (_indexOfRound < 6)
             {
-                routesAndCount2 = (from x in routesAndCount
+                routesForRound = (from x in routesAndCount
                                    where x.count > routesAndCount[0].count && x.count < routesAndCount[routesAndCount.Count - 1].count
                                    select x).ToList();
             }
             else
             {
-                routesAndCount2 = (from x in routesAndCount
+                routesForRound = (from x in routesAndCount
                                    where x.count == routesAndCount[routesAndCount.Count - 1].count
                                    select x).ToList();
             }
 
-            if (routesAndCount2.Count == 0)
-                routesAndCount2 = routesAndCount;
+            if (routesForRound.Count == 0)
+                routesForRound = routesAndCount;
 
-            var rand = Random.Range(0, routesAndCount2.Count);
+            var rand = Random.Range(0, routesForRound.Count);
 
-            _routeOfNodes = routesAndCount2[rand].route;
+            _routeOfNodes = routesForRound[rand].route;
         }
 
         public void SetQuestionmark()
