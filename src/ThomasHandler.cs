@@ -80,13 +80,13 @@ namespace ColoredCrossroads
 
         public void StartWalking()
         {
-			string name = (int)_walkMode == (int)WalkMode.NORMAL ? "walk":"walk-fast";
+			string name = _walkMode == WalkMode.NORMAL ? "walk":"walk-fast";
 
 			var clip = Resources.Load<AudioClip>("Sounds/ColoredCrossroads/Thomas/"+name);
 			SoundManager.instance.playLoopingSound(clip, "thomas-walk", SoundManager.SoundType.EFFECTS);
 
             // Speed must agree with the loop chosen above: 1 for "walk", 3 for "walk-fast".
-            _animator.speed = (int)_walkMode == (int)WalkMode.NORMAL ? 1 : 3;
+            _animator.speed = _walkMode == WalkMode.NORMAL ? 1 : 3;
             _animator.SetBool("Walking", true);
             
            
@@ -237,7 +237,7 @@ namespace ColoredCrossroads
 		{
 			_animator.SetBool("Walking",false);
 			_animator.SetTrigger("OnIdle");	
-			_animator.SetFloat("Direction", (float)1);	
+			_animator.SetFloat("Direction", 1f);	
 		}
 
 		public void StandUp(bool lookToRight = false)
@@ -246,7 +246,7 @@ namespace ColoredCrossroads
 			_animator.SetBool("Talking",false);
 			_animator.SetTrigger("OnIdle");	
 			if (lookToRight)
-				_animator.SetFloat("Direction", (float)1);
+				_animator.SetFloat("Direction", 1f);
 			
 		}
 
@@ -279,16 +279,16 @@ namespace ColoredCrossroads
                 switch ((Directions)stateDict["Direction"])
                 {
                     case Directions.UP:
-                        _animator.SetFloat("Direction", (float)0);
+                        _animator.SetFloat("Direction", 0f);
                         break;
                     case Directions.RIGHT:
-                        _animator.SetFloat("Direction", (float)1);
+                        _animator.SetFloat("Direction", 1f);
                         break;
                     case Directions.DOWN:
-                        _animator.SetFloat("Direction", (float)2);
+                        _animator.SetFloat("Direction", 2f);
                         break;
                     case Directions.LEFT:
-                        _animator.SetFloat("Direction", (float)3);
+                        _animator.SetFloat("Direction", 3f);
                         break;
                     default:
                         break;
@@ -361,7 +361,7 @@ namespace ColoredCrossroads
             _animator.SetBool("Walking", false);
 			_animator.SetBool("Talking",false);
 			_animator.SetTrigger("SitDown");
-            _animator.SetFloat("SitDownMode", (float)2);
+            _animator.SetFloat("SitDownMode", 2f);
         }
 
         public void SitdownWithPaper()
@@ -369,7 +369,7 @@ namespace ColoredCrossroads
             _animator.SetBool("Walking", false);
 			_animator.SetBool("Talking",false);
 			_animator.SetTrigger("SitDown");
-            _animator.SetFloat("SitDownMode", (float)1);
+            _animator.SetFloat("SitDownMode", 1f);
         }
 
 		public void SitdownAndCreateBubbleWithQ(string worldName)
@@ -377,7 +377,7 @@ namespace ColoredCrossroads
 			_animator.SetBool("Walking",false);
 			_animator.SetBool("Talking",false);
 			_animator.SetTrigger("SitDown");
-			_animator.SetFloat("SitDownMode", (float)0);
+			_animator.SetFloat("SitDownMode", 0f);
 
 			// The sit-down animation still plays even when a bubble already exists; only bubble
 			// creation is skipped.
@@ -415,7 +415,7 @@ namespace ColoredCrossroads
 			_animator.SetBool("Walking",false);
 			_animator.SetBool("Talking",false);
 			_animator.SetTrigger("SitDown");
-			_animator.SetFloat("SitDownMode", (float)0);
+			_animator.SetFloat("SitDownMode", 0f);
 
 			DestroyBubble();
 

@@ -31,7 +31,7 @@ namespace ColoredCrossroads
 			SetSprite(_spriteOff);
 			// Fixed panel position in world units; the speed stick is not laid out relative to
 			// anything else.
-			transform.position = new Vector3((float)4.94,(float)-6.1,(float)0);
+			transform.position = new Vector3(4.94f,-6.1f,0f);
 			
 			SortingLayer = "Panel";					
 			this.CheckAndAddComponent<BoxCollider2D>();
